@@ -1,0 +1,11 @@
+namespace Brimerel.MIP.Reader.Domain
+{
+    /// <summary>
+    /// Dynamic range of a luminometric measurement.
+    /// </summary>
+    public enum LuminometricDynamicRangeType
+    {
+        Normal,
+        Extended
+    }
+}
