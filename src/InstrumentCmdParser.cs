@@ -975,11 +975,9 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             var indexOfGain = response.IndexOf(" Gain: ");
             var indexOfResult = response.IndexOf(" AD result: ");
 
-            // The channel text runs from just after "Channel: " (9 characters) up to " Gain: " (7
-            // characters). The length is indexOfGain - 16, which only equals the true span when
-            // "Channel: " starts at index 0. Example: for "Channel: 1-02 Gain: 3 AD result: 450",
-            // indexOfGain is 13, so the channel is 4 characters, "1-02".
-            channel = response.Substring(indexOfChannel + 9, (indexOfGain - 9 - 7));
+            // The channel text runs from just after "Channel: " (9 characters) up to " Gain: ".
+            // Example: for "REP 45 Channel: 1-02 Gain: 3 AD result: 450", the channel is "1-02".
+            channel = response.Substring(indexOfChannel + 9, (indexOfGain - indexOfChannel - 9));
             // The gain starts 7 characters after indexOfGain and runs up to " AD result: ".
             // Convert.ToUInt16 throws if that text is not a number or is over 65535.
             gain = Convert.ToUInt16(response.Substring(indexOfGain + 7, (indexOfResult - 7 - indexOfGain)));
