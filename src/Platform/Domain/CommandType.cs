@@ -14,7 +14,6 @@ namespace Brimerel.MIP.Platform.Domain
         GetUserDefinedParameters,
         SaveUserDefinedParameter,
         Report,
-        GetDetectedConfiguration,
         LATModuleParameterConfigUser,
         LuminoModuleCalibration,
 
@@ -22,7 +21,6 @@ namespace Brimerel.MIP.Platform.Domain
         SetTemperature,
         StopTemperatureMonitoring,
         GasControl,
-        GasControlStatus,
 
         // Plate handling
         PlateIn,
