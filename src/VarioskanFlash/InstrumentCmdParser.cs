@@ -127,6 +127,208 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
 
         #endregion [Command handling]
 
+        #region [Connection and reports]
+
+        /// <summary>
+        /// Format the "Get version" command.
+        /// </summary>
+        /// <param name="commandType">Get version command type.</param>
+        /// <param name="commandString">Get version command string.</param>
+        public static void ParseCmdGetVersion(out CommandType commandType, out String commandString)
+        {
+            commandType = CommandType.Version;
+            commandString = CommandTypeToString(commandType);
+        }
+
+        /// <summary>
+        /// Format the "Set date and time" command.
+        /// </summary>
+        /// <param name="dateTime">Date and time to set.</param>
+        /// <param name="commandType">Set date and time command type.</param>
+        /// <param name="commandString">Set date and time command string.</param>
+        public static void ParseCmdSetDateTime(DateTime dateTime, out CommandType commandType, out String commandString)
+        {
+            commandType = CommandType.SetDateTime;
+            commandString = FormatList(new Object[] { CommandTypeToString(commandType), ToInstrumentDateTime(dateTime) }, ' '.ToString());
+        }
+
+        /// <summary>
+        /// Format the "Acknowledge errors" command.
+        /// </summary>
+        /// <param name="commandType">Acknowledge errors command type.</param>
+        /// <param name="commandString">Acknowledge errors command string.</param>
+        public static void ParseCmdErrorAcknowledge(out CommandType commandType, out String commandString)
+        {
+            commandType = CommandType.ErrorAcknowledge;
+            commandString = CommandTypeToString(commandType);
+        }
+
+        /// <summary>
+        /// Format the "Set status reporting" command.
+        /// </summary>
+        /// <param name="on">Status reporting on or off.</param>
+        /// <param name="commandType">Set status reporting command type.</param>
+        /// <param name="commandString">Set status reporting command string.</param>
+        public static void ParseCmdSetStatusReporting(Boolean on, out CommandType commandType, out String commandString)
+        {
+            commandType = CommandType.StatusReporting;
+            commandString = FormatList(new Object[] { CommandTypeToString(commandType), on ? 1 : 0 }, ' '.ToString());
+        }
+
+        /// <summary>
+        /// Format the "Set temperature" command.
+        /// </summary>
+        /// <param name="temperature">Incubator temperature in degrees.</param>
+        /// <param name="interval">Interval of the temperature reports.</param>
+        /// <param name="commandType">Set temperature command type.</param>
+        /// <param name="commandString">Set temperature command string.</param>
+        public static void ParseCmdSetTemperature(Double temperature, TimeSpan interval, out CommandType commandType, out String commandString)
+        {
+            commandType = CommandType.SetTemperature;
+            commandString = FormatList(new Object[] { CommandTypeToString(commandType), temperature.ToString("0.0", CultureInfo.InvariantCulture), (UInt32)interval.TotalSeconds }, ' '.ToString());
+        }
+
+        /// <summary>
+        /// Format the "Stop temperature monitoring" command.
+        /// </summary>
+        /// <param name="temperature">Temperature in tenths of a degree, 0 for none.</param>
+        /// <param name="commandType">Stop temperature monitoring command type.</param>
+        /// <param name="commandString">Stop temperature monitoring command string.</param>
+        public static void ParseCmdStopTemperatureMonitoring(UInt32 temperature, out CommandType commandType, out String commandString)
+        {
+            commandType = CommandType.StopTemperatureMonitoring;
+            commandString = FormatList(new Object[] { CommandTypeToString(commandType), temperature }, ' '.ToString());
+        }
+
+        /// <summary>
+        /// Format the "Set plate move parameters" command.
+        /// </summary>
+        /// <param name="shakeType">Shaking while the plate moves.</param>
+        /// <param name="speed">Plate speed in percent.</param>
+        /// <param name="autoMove">Automatic plate movement.</param>
+        /// <param name="commandType">Set plate move parameters command type.</param>
+        /// <param name="commandString">Set plate move parameters command string.</param>
+        public static void SetPlateMoveParameters(UInt32 shakeType, UInt32 speed, UInt32 autoMove, out CommandType commandType, out String commandString)
+        {
+            commandType = CommandType.PlateMoveParameters;
+            commandString = FormatList(new Object[] { CommandTypeToString(commandType), shakeType, speed, autoMove }, ' '.ToString());
+        }
+
+        /// <summary>
+        /// Format the "Lumino module calibration" command.
+        /// </summary>
+        /// <param name="commandType">Lumino module calibration command type.</param>
+        /// <param name="commandString">Lumino module calibration command string.</param>
+        public static void ParseCmdLuminomoduleCalibration(out CommandType commandType, out String commandString)
+        {
+            commandType = CommandType.LuminoModuleCalibration;
+            commandString = CommandTypeToString(commandType);
+        }
+
+        /// <summary>
+        /// Format the request of the saved configuration, which holds the available measurement methods.
+        /// </summary>
+        /// <param name="commandType">Report request command type.</param>
+        /// <param name="commandString">Report request command string.</param>
+        public static void ParseCmdGetAvailableMeasurementMethods(out CommandType commandType, out String commandString)
+        {
+            ParseCmdGetReport(Reports.SavedConfiguration, out commandType, out commandString);
+        }
+
+        /// <summary>
+        /// Format the request of the dispenser reports.
+        /// </summary>
+        /// <param name="commandType">Report request command type.</param>
+        /// <param name="commandString">Report request command string.</param>
+        public static void ParseCmdGetDispenserReports(out CommandType commandType, out String commandString)
+        {
+            ParseCmdGetReport(Reports.Dispenser, out commandType, out commandString);
+        }
+
+        /// <summary>
+        /// Format the request of the startup check report.
+        /// </summary>
+        /// <param name="commandType">Report request command type.</param>
+        /// <param name="commandString">Report request command string.</param>
+        public static void ParseCmdGetStartupStatus(out CommandType commandType, out String commandString)
+        {
+            ParseCmdGetReport(Reports.Startup, out commandType, out commandString);
+        }
+
+        /// <summary>
+        /// Format the request of the result scaling factors.
+        /// </summary>
+        /// <param name="commandType">Report request command type.</param>
+        /// <param name="commandString">Report request command string.</param>
+        public static void ParseCmdGetResultScalingFactors(out CommandType commandType, out String commandString)
+        {
+            ParseCmdGetReport(Reports.ResultScalingFactors, out commandType, out commandString);
+        }
+
+        /// <summary>
+        /// Format the request of the plate motor parameters.
+        /// </summary>
+        /// <param name="commandType">Report request command type.</param>
+        /// <param name="commandString">Report request command string.</param>
+        public static void ParseCmdGetMechAndElectParamsPlateMotors(out CommandType commandType, out String commandString)
+        {
+            ParseCmdGetReport(Reports.PlateMotors, out commandType, out commandString);
+        }
+
+        /// <summary>
+        /// Format the request of the luminometric filters.
+        /// </summary>
+        /// <param name="commandType">Report request command type.</param>
+        /// <param name="commandString">Report request command string.</param>
+        public static void ParseCmdGetLuminometricFilters(out CommandType commandType, out String commandString)
+        {
+            ParseCmdGetReport(Reports.LATModuleUserFilter, out commandType, out commandString);
+        }
+
+        /// <summary>
+        /// Format the request of the lumino report.
+        /// </summary>
+        /// <param name="commandType">Report request command type.</param>
+        /// <param name="commandString">Report request command string.</param>
+        public static void ParseCmdGetLuminoReport(out CommandType commandType, out String commandString)
+        {
+            ParseCmdGetReport(Reports.LuminoReport, out commandType, out commandString);
+        }
+
+        /// <summary>
+        /// Format the request of a report.
+        /// </summary>
+        /// <param name="report">Report to request.</param>
+        /// <param name="commandType">Report request command type.</param>
+        /// <param name="commandString">Report request command string.</param>
+        public static void ParseCmdGetReport(Reports report, out CommandType commandType, out String commandString)
+        {
+            commandType = CommandType.UserDefinedParameter;
+            commandString = FormatList(new Object[] { CommandTypeToString(commandType), (Int32)report }, ' '.ToString());
+        }
+
+        /// <summary>
+        /// Reads which report a report line belongs to.
+        /// </summary>
+        /// <param name="response">Report line "REP &lt;report&gt; ...".</param>
+        /// <returns>The report.</returns>
+        public static Reports GetReportFormat(String response)
+        {
+            return (Reports)Convert.ToInt32(response.Trim().Split(' ')[1]);
+        }
+
+        /// <summary>
+        /// Parse the A/D converter position steps report.
+        /// </summary>
+        /// <param name="response">Report line.</param>
+        /// <param name="values">Reported values.</param>
+        public static void ParseReportMeasurementParamsADConverterPosSteps(String response, out List<String> values)
+        {
+            values = response.Trim().Split(' ').Skip(2).ToList();
+        }
+
+        #endregion [Connection and reports]
+
         #region [CONFIGURATION - User defined parameters]
 
         /// <summary>
