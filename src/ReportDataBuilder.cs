@@ -732,9 +732,8 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                     // it, instead of building a fresh ReportData.
                     data = base.BuildData(type);
                     var graphicsSection = new ReportSection();
-                    // The photodiode graph goes into graphicsSection, and that same section is
-                    // added again at the end of this case. When the spectrum is present, the
-                    // section appears twice in data.Sections.
+                    // The photodiode graph goes into graphicsSection, which is added once at the
+                    // end of this case.
                     if (RefChannelPhotodiodeRelativeSpec.Count > 0)
                     {
                         var graphData = new GraphData();
@@ -746,7 +745,6 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                             graphData.YValues.Add(coordinate.Item2);
                         }
                         graphicsSection.GraphDatas.Add(VarioskanLux_Instrument.REP_ReferencePhotodiodeSpecTitle, graphData);
-                        data.Sections.Add(graphicsSection);
                     }
 
                     foreach (var pmtTable in PmtLinearityCorrectionTables)
@@ -765,19 +763,19 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                         // GraphDatas.Add.
                         switch (Convert.ToInt16(pmtTable.Key))
                         {
-                            case (int)InstrumentCmdParser.ExpandedDynamicRangePMTVoltages.FluoEmissionLumiSensHigh:
+                            case (int)InstrumentCmdParser.ExpandedDynamicRangePMTVoltages.HighGainLinearity:
                                 graphicsSection.GraphDatas.Add(VarioskanLux_Instrument.REP_PMTHighGainLinearityTitle, graphData);
                                 break;
 
-                            case (int)InstrumentCmdParser.ExpandedDynamicRangePMTVoltages.FluoEmissionLumiSensMediumHigh:
+                            case (int)InstrumentCmdParser.ExpandedDynamicRangePMTVoltages.MediumHighGainLinearity:
                                 graphicsSection.GraphDatas.Add(VarioskanLux_Instrument.REP_PMTMediumHighGainLinearityTitle, graphData);
                                 break;
 
-                            case (int)InstrumentCmdParser.ExpandedDynamicRangePMTVoltages.FluoEmissionLumiSensMediumLow:
+                            case (int)InstrumentCmdParser.ExpandedDynamicRangePMTVoltages.MediumLowGainLinearity:
                                 graphicsSection.GraphDatas.Add(VarioskanLux_Instrument.REP_PMTMediumLowGainLinearityTitle, graphData);
                                 break;
 
-                            case (int)InstrumentCmdParser.ExpandedDynamicRangePMTVoltages.FluoEmissionLumiSensLow:
+                            case (int)InstrumentCmdParser.ExpandedDynamicRangePMTVoltages.LowGainLinearity:
                                 graphicsSection.GraphDatas.Add(VarioskanLux_Instrument.REP_PMTLowGainLinearityTitle, graphData);
                                 break;
                         }
@@ -965,10 +963,8 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                                 break;
                         }
 
-                        // heatingElementIndex runs from 0 to Count - 1 inside the loop, so it
-                        // never equals Count and every heating element block, the last included,
-                        // gets the blank " " spacer row.
-                        if (heatingElementIndex != MechAndElectParamsHeatingElements.Count())
+                        // Every heating element block but the last gets the blank " " spacer row.
+                        if (heatingElementIndex != MechAndElectParamsHeatingElements.Count() - 1)
                         {
                             mechAndElectParamsData.Add(" ", " ");
                         }

@@ -57,6 +57,129 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
 
         #endregion [Parameter]
 
+        #region [Report enums]
+
+        /// <summary>
+        /// Motors of the actual motor position report (REP 10), by their index.
+        /// </summary>
+        public enum ActualMotorPosSteps
+        {
+            PlateX = 0,
+            PlateY = 1,
+            Dispenser1Y = 2,
+            LuminoMotorX = 3,
+            LuminoMotorY = 4
+        }
+
+        /// <summary>
+        /// Values of the factory calibration report (REP 11), by their index.
+        /// </summary>
+        public enum MeasurementParamsFactoryCalibrationData
+        {
+            factoryCalibrationDate = 0,
+            PMT405Voltage = 1,
+            PMT695Voltage = 2
+        }
+
+        /// <summary>
+        /// Values of the LumiSens dynamic range voltages report (REP 12), by their index.
+        /// </summary>
+        public enum MeasurementParamsDynRangeVoltagesLumiSens
+        {
+            PMT695LowGain = 0,
+            PMT695MediumLowGain = 1,
+            PMT695MediumHighGain = 2,
+            LATRefLedIntegrationTime = 3,
+            LATReferenceChannelOffset = 4,
+            LATPMTCalibrationDate = 5
+        }
+
+        /// <summary>
+        /// Values of the emission dynamic range voltages report (REP 13), by their index.
+        /// </summary>
+        public enum MeasurementParamsDynRangeVoltagesEmission
+        {
+            EmissionHighGain = 0,
+            EmissionMediumGain = 1,
+            EmissionLowGain = 2
+        }
+
+        /// <summary>
+        /// Excitation and emission bandwidth pairs of the bandwidth selection report (REP 14), in the order of its values.
+        /// </summary>
+        public enum MeasurementParamsBandwidthSelection
+        {
+            ExBW5narrowEmBW5 = 0,
+            ExBW5narrowEmBW12 = 1,
+            ExBW12narrowEmBW5 = 2,
+            ExBW12narrowEmBW12 = 3,
+            ExBW12normalEmBW5 = 4,
+            ExBW12normalEmBW12 = 5
+        }
+
+        /// <summary>
+        /// Values of the plate motors report (REP 6), by their index.
+        /// </summary>
+        public enum PlateMotors
+        {
+            CalibratedX = 0,
+            CalibratedY = 1,
+            AlignX = 2,
+            AlignY = 3,
+            XOffset = 4,
+            YOffset = 5,
+            BottomXOffset = 6,
+            BottomYOffset = 7,
+            LuminoXMotorHomeSensor = 8,
+            LuminoYMotorHomeSensor = 9,
+            LATPMTOffsetCalibrationDate = 10,
+            XPlateOutPos = 11,
+            YPlateOutPos = 12
+        }
+
+        /// <summary>
+        /// Gratings of the grating controls report (REP 17), by their index.
+        /// </summary>
+        public enum GratingControls
+        {
+            ExcitationGrating1 = 0,
+            ExcitationGrating2 = 1,
+            EmissionGrating1 = 2,
+            EmissionGrating2 = 3
+        }
+
+        /// <summary>
+        /// Values of the temperature A/D offsets and limits report (REP 18), by their index.
+        /// </summary>
+        public enum MechAndElectParamsTemperatureADOffsetsLimits
+        {
+            TemperatureADOffset = 0,
+            TemperatureADLowLimit = 1,
+            TemperatureADHighLimit = 2
+        }
+
+        /// <summary>
+        /// Heating elements of the heating elements report (REP 19), by their index.
+        /// </summary>
+        public enum TemperatureElements
+        {
+            Tray = 0,
+            Top = 1,
+            Bottom = 2
+        }
+
+        /// <summary>
+        /// Values of the default plate parameters report (REP 20), by their index.
+        /// </summary>
+        public enum MechAndElectParamsDefaultPlateParams
+        {
+            DefaultPlateHeight = 0,
+            DefaultPlateRowPitch = 1,
+            DefaultPlateColumnPitch = 2
+        }
+
+        #endregion [Report enums]
+
         #region [Command handling]
 
         /// <summary>
