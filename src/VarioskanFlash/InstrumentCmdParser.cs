@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Brimerel.MIP.Platform.Domain;
+using Brimerel.MIP.Reader.Domain;
 
 namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
 {
@@ -50,7 +51,10 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
             { CommandType.MeasureMTP, "MTP" },
             { CommandType.AutoMeasure, "AME" },
             { CommandType.Dispense, "DI" },
-            { CommandType.CheckErrors, "ERR" }
+            { CommandType.CheckErrors, "ERR" },
+            { CommandType.Wavelengths, "WLS" },
+            { CommandType.Spectrum, "SPC" },
+            { CommandType.UserInteraction, "UIA" }
         };
 
         private const String DateTimeFormat = "yyyy-MM-dd HH:mm:ss";
@@ -176,6 +180,304 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
         }
 
         #endregion [CONFIGURATION - User defined parameters]
+
+        #region [Protocol steps]
+
+        /// <summary>
+        /// Formats of the measure replies, told apart by their number of fields.
+        /// </summary>
+        public enum MEAFormats
+        {
+            Unknown,
+            NoOptional,
+            RlEmW
+        }
+
+        /// <summary>
+        /// Tells the format of a measure reply: NoOptional has 7 fields after the mnemonic, RlEmW 8.
+        /// </summary>
+        /// <param name="response">Reply line.</param>
+        /// <returns>The format, or Unknown for any other line.</returns>
+        public static MEAFormats GetMeasureResponseFormat(String response)
+        {
+            switch (response.Trim().Split(' ').Length - 1)
+            {
+                case 7:
+                    return MEAFormats.NoOptional;
+                case 8:
+                    return MEAFormats.RlEmW;
+                default:
+                    return MEAFormats.Unknown;
+            }
+        }
+
+        /// <summary>
+        /// Parses a measure reply of the format NoOptional: over-range flag, value, relative time, y, x,
+        /// instrument iteration, reference slot.
+        /// </summary>
+        public static void ParseRpyMeasureWithNoOptionalParameters(String response, out Boolean isOverRange, out Double dataValue, out UInt32 relativeMeasurementTime, out UInt32 yLoc, out UInt32 xLoc, out UInt32 instrumentIteration, out UInt32 refSlot)
+        {
+            String[] fields = response.Trim().Split(' ');
+            isOverRange = fields[1] == "1";
+            dataValue = Double.Parse(fields[2], NumberStyles.Float, CultureInfo.InvariantCulture);
+            relativeMeasurementTime = Convert.ToUInt32(fields[3]);
+            yLoc = Convert.ToUInt32(fields[4]);
+            xLoc = Convert.ToUInt32(fields[5]);
+            instrumentIteration = Convert.ToUInt32(fields[6]);
+            refSlot = Convert.ToUInt32(fields[7]);
+        }
+
+        /// <summary>
+        /// Parses a measure reply of the format RlEmW: saturated flag, value, time stamp, measurement, row,
+        /// column, emission filter position, repetition.
+        /// </summary>
+        public static void ParseRpyMeasureWithEmissionWL(String response, out Boolean saturatedFlag, out Double value, out UInt32 timeStamp, out UInt32 measurement, out UInt32 row, out UInt32 column, out UInt32 well, out UInt32 repetition)
+        {
+            String[] fields = response.Trim().Split(' ');
+            saturatedFlag = fields[1] == "1";
+            value = Double.Parse(fields[2], NumberStyles.Float, CultureInfo.InvariantCulture);
+            timeStamp = Convert.ToUInt32(fields[3]);
+            measurement = Convert.ToUInt32(fields[4]);
+            row = Convert.ToUInt32(fields[5]);
+            column = Convert.ToUInt32(fields[6]);
+            well = Convert.ToUInt32(fields[7]);
+            repetition = Convert.ToUInt32(fields[8]);
+        }
+
+        /// <summary>
+        /// Format the "Select lumino module filters" command: the positions in reading order.
+        /// </summary>
+        public static void ParseCmdSelectLuminoModuleFilters(IList<UInt32> filterPositions, out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.LuminoModuleFilters, out commandType, out commandString, filterPositions.Cast<Object>().ToArray());
+        }
+
+        /// <summary>
+        /// Format the "Select lumino module filters" command for reading without filters (position 0).
+        /// </summary>
+        public static void ParseCmdSetLuminoModuleNoFilters(out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.LuminoModuleFilters, out commandType, out commandString, 0);
+        }
+
+        /// <summary>
+        /// Format the "Set TRF timing parameters" command: delay and integration of each filter in turn.
+        /// </summary>
+        /// <returns><c>false</c> with the reason in errString when the command is longer than a single command may be.</returns>
+        public static Boolean SetTRFTimingParameters(IEnumerable<Tuple<UInt32, UInt32>> timings, UInt32 singleCmdMaxLength, ref CommandType commandType, ref String commandString, ref String errString)
+        {
+            FormatCommand(CommandType.TRFTimings, out CommandType type, out String command, timings.SelectMany(t => new Object[] { t.Item1, t.Item2 }).ToArray());
+            if (command.Length > singleCmdMaxLength)
+            {
+                errString = String.Format(CultureInfo.InvariantCulture, "The TRF timing command has {0} characters, more than the {1} of a single command", command.Length, singleCmdMaxLength);
+                return false;
+            }
+            commandType = type;
+            commandString = command;
+            return true;
+        }
+
+        /// <summary>
+        /// Format the "Set expanded dynamic range" command (SET 12 on/off).
+        /// </summary>
+        public static void SetExpandedDynamicRange(Boolean on, out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.ExtendedDynamicRange, out commandType, out commandString, 12, on ? 1 : 0);
+        }
+
+        /// <summary>
+        /// Format the "Set optical response correction" command (SET 10 on/off).
+        /// </summary>
+        public static void SetOpticalResponseCorrection(Boolean on, out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.ExtendedDynamicRange, out commandType, out commandString, 10, on ? 1 : 0);
+        }
+
+        /// <summary>
+        /// Format the "Set PMT voltage" command: the instrument sets the voltage it holds for the dynamic range.
+        /// </summary>
+        public static void ParseCmdPSetPmtVoltage(LuminometricDynamicRangeType dynamicRange, out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.PMTVoltage, out commandType, out commandString, (Int32)dynamicRange);
+        }
+
+        /// <summary>
+        /// Format the "Shake" command.
+        /// </summary>
+        public static void ParseCmdShake(UInt32 shakeIndex, UInt32 onTime, UInt32 offTime, UInt16 amplitude, UInt16 frequencyHz, UInt32 mode, out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.Shake, out commandType, out commandString, shakeIndex, onTime, offTime, amplitude, frequencyHz, mode);
+        }
+
+        /// <summary>
+        /// Format the "Stop shake" command.
+        /// </summary>
+        public static void ParseCmdStopShake(out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.StopShake, out commandType, out commandString);
+        }
+
+        /// <summary>
+        /// Format the "Set plate move parameters" command.
+        /// </summary>
+        public static void SetPlateMoveParameters(UInt32 shakeType, UInt32 param2, UInt32 param3, out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.PlateMoveParameters, out commandType, out commandString, shakeType, param2, param3);
+        }
+
+        /// <summary>
+        /// Format the "Define plate" command; it also clears the measure points.
+        /// </summary>
+        public static void ParseCmdDefinePlate(PlateTemplateType plateType, UInt32 numberOfWells, out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.DefinePlate, out commandType, out commandString, (Int32)plateType, numberOfWells);
+        }
+
+        /// <summary>
+        /// Format the "Select measure points" command: x and y of each point, added to those selected.
+        /// </summary>
+        public static void ParseCmdSelectMeasurePoints(IEnumerable<Tuple<UInt32, UInt32>> points, out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.MeasurePoints, out commandType, out commandString, points.SelectMany(p => new Object[] { p.Item1, p.Item2 }).ToArray());
+        }
+
+        /// <summary>
+        /// Format the "Select measurement method" command.
+        /// </summary>
+        public static void ParseCmdSelectMeasurementMethod(MeasureMethod measureMethod, out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.MeasurementMethod, out commandType, out commandString, (Int32)measureMethod);
+        }
+
+        /// <summary>
+        /// Format the "Set measurement parameters" command: timer, sampling time, kinetic loops, readings per well.
+        /// </summary>
+        public static void ParseCmdSetMeasurementParameters(UInt32 timer, UInt64 samplingTime, UInt32 kineticLoops, UInt32 wellLoops, out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.MeasurementParameters, out commandType, out commandString, timer, samplingTime, kineticLoops, wellLoops);
+        }
+
+        /// <summary>
+        /// Format the "Settle delay" command: the instrument waits the time in milliseconds.
+        /// </summary>
+        public static void ParseCmdSettleDelay(TimeSpan delay, out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.SettleDelay, out commandType, out commandString, (UInt32)delay.TotalMilliseconds);
+        }
+
+        /// <summary>
+        /// Format the "Auto calibrate" command: on/off, then the methods it applies to (none: all).
+        /// </summary>
+        public static void ParseCmdAutoCalibrate(Boolean on, IEnumerable<MeasureMethod> measureMethods, out CommandType commandType, out String commandString)
+        {
+            var values = new List<Object> { on ? 1 : 0 };
+            values.AddRange((measureMethods ?? Enumerable.Empty<MeasureMethod>()).Select(m => (Object)(Int32)m));
+            FormatCommand(CommandType.AutoCalibrate, out commandType, out commandString, values.ToArray());
+        }
+
+        /// <summary>
+        /// Format the "Set auto prime" command for the dispensers.
+        /// </summary>
+        public static void ParseCmdSetAutoPrime(IEnumerable<UInt32> dispensers, out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.AutoPrime, out commandType, out commandString, dispensers.Cast<Object>().ToArray());
+        }
+
+        /// <summary>
+        /// Format the "Set dispenser parameters" command: dispenser, volume, speed.
+        /// </summary>
+        public static void ParseCmdSetDispenserParameters(UInt32 dispenser, UInt32 volume, UInt32 speed, out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.DispenserParameters, out commandType, out commandString, dispenser, volume, speed);
+        }
+
+        /// <summary>
+        /// Format the "Select wavelengths" command: excitation and emission of each reading (0: none).
+        /// </summary>
+        public static void ParseCmdSelectWavelengths(IEnumerable<Tuple<Int32, Int32>> wavelengths, out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.Wavelengths, out commandType, out commandString, wavelengths.SelectMany(w => new Object[] { w.Item1, w.Item2 }).ToArray());
+        }
+
+        /// <summary>
+        /// Format the "Select spectrum" command: first, last and step of the scanned wavelength, and the fixed one (0: none).
+        /// </summary>
+        public static void ParseCmdSelectSpectrum(Int32 start, Int32 end, Int32 step, Int32 fixedWavelength, out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.Spectrum, out commandType, out commandString, start, end, step, fixedWavelength);
+        }
+
+        /// <summary>
+        /// Format the "Measure" command.
+        /// </summary>
+        public static void ParseCmdMeasure(out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.Measure, out commandType, out commandString);
+        }
+
+        /// <summary>
+        /// Format the "Dispense" command: dispenses with the dispenser parameters set.
+        /// </summary>
+        public static void ParseCmdDispense(out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.Dispense, out commandType, out commandString);
+        }
+
+        /// <summary>
+        /// Format the "Plate in" command.
+        /// </summary>
+        public static void ParseCmdPlateIn(out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.PlateIn, out commandType, out commandString);
+        }
+
+        /// <summary>
+        /// Format the "Plate out" command.
+        /// </summary>
+        public static void ParseCmdPlateOut(out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.PlateOut, out commandType, out commandString);
+        }
+
+        /// <summary>
+        /// Format the "User interaction" command: the instrument shows the message and waits for the user.
+        /// </summary>
+        public static void ParseCmdUserInteraction(String message, out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.UserInteraction, out commandType, out commandString, ToInstrumentString(message ?? String.Empty));
+        }
+
+        /// <summary>
+        /// Format the "Acknowledge errors" command.
+        /// </summary>
+        public static void ParseCmdErrorAcknowledge(out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.ErrorAcknowledge, out commandType, out commandString);
+        }
+
+        /// <summary>
+        /// Format the "Check errors" command.
+        /// </summary>
+        public static void ParseCmdCheckErrors(out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.CheckErrors, out commandType, out commandString);
+        }
+
+        /// <summary>
+        /// Format the "Set status reporting" command.
+        /// </summary>
+        public static void ParseCmdSetStatusReporting(Boolean on, out CommandType commandType, out String commandString)
+        {
+            FormatCommand(CommandType.StatusReporting, out commandType, out commandString, on ? 1 : 0);
+        }
+
+        private static void FormatCommand(CommandType type, out CommandType commandType, out String commandString, params Object[] arguments)
+        {
+            commandType = type;
+            commandString = FormatList(new Object[] { CommandTypeToString(type) }.Concat(arguments).ToArray(), ' '.ToString());
+        }
+
+        #endregion [Protocol steps]
 
         #region [Helpers]
 

@@ -48,6 +48,9 @@ namespace Brimerel.MIP.Platform.Domain
         MeasureMTP,
         AutoMeasure,
         Dispense,
-        CheckErrors
+        CheckErrors,
+        Wavelengths,
+        Spectrum,
+        UserInteraction
     }
 }
