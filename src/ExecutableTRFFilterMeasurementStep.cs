@@ -33,7 +33,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         // Properties
         // --------------------------------------------------------------------
 
-        protected override MeasureMethod                    MeasureMethod       { get { return MeasureMethod.TRF; } }
+        protected override MeasureMethod                    MeasureMethod       { get { return MeasureMethod.TRF_FilterFlash; } }
         protected override bool                             UseSmallerAperture  { get { return false; } }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         {
             List<ICommandInformation> commands = new List<ICommandInformation>();
 
-            this.HandleSettleDelay( commands, Phase.BeforeCommandBuilding );
+            this.HandleSettleDelay( commands, Phase.Before );
 
             // Define plate
             commands.Add( this.CreateDefinePlateCmd() );
@@ -137,7 +137,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
 
             // Called again after the commands are built, so a settle delay can be placed before or
             // after the sequence depending on the phase.
-            this.HandleSettleDelay( commands, Phase.AfterCommandBuilding );
+            this.HandleSettleDelay( commands, Phase.After );
 
             return commands;
         }    
@@ -225,8 +225,8 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             // The filter positions are sent in FilterPositions order, so the instrument reads them
             // in the same sequence as the timings.
             InstrumentCmdParser.ParseCmdSelectLuminoModuleFilters( this.FilterPositions,
-                                                                   ref commandType,
-                                                                   ref command );
+                                                                   out commandType,
+                                                                   out command );
 
             ICommandInformation cmd = new CommandInformation
             {
