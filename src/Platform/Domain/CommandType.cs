@@ -46,6 +46,9 @@ namespace Brimerel.MIP.Platform.Domain
         MeasureMTP,
         AutoMeasure,
         Dispense,
-        CheckErrors
+        CheckErrors,
+        Wavelengths,
+        Spectrum,
+        UserInteraction
     }
 }
