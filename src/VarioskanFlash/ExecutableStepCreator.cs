@@ -27,6 +27,11 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
         public PlateDimensions PlateDimensions { get; set; }
 
         /// <summary>
+        /// Gets or sets the number of measure points along each side of a well.
+        /// </summary>
+        public uint PointsPerWell { get; set; } = 1;
+
+        /// <summary>
         /// Gets or sets the plate acceleration.
         /// </summary>
         public uint PlateAcceleration { get; set; }
@@ -103,6 +108,7 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
                 CurrentPlateId = this.PlateId,
                 PlateType = this.PlateType,
                 Dimensions = this.PlateDimensions,
+                PointsPerWell = this.PointsPerWell,
                 SingleCmdMaxLength = this.GetSingleCommandMaxLength(),
                 DefaultTimer = defaultTimer,
                 CurrentIteration = currentIteration,
