@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Brimerel.MIP.Platform.Domain;
-using Brimerel.MIP.Reader.Domain;
 
 namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
 {
@@ -296,7 +295,7 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
         /// <summary>
         /// Format the "Set PMT voltage" command: the instrument sets the voltage it holds for the dynamic range.
         /// </summary>
-        public static void ParseCmdPSetPmtVoltage(LuminometricDynamicRangeType dynamicRange, out CommandType commandType, out String commandString)
+        public static void ParseCmdPSetPmtVoltage(Reader.Domain.LuminometricDynamicRangeType dynamicRange, out CommandType commandType, out String commandString)
         {
             FormatCommand(CommandType.PMTVoltage, out commandType, out commandString, (Int32)dynamicRange);
         }
