@@ -668,10 +668,10 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             if (!response.HasData)
                 return true;
 
-            // The same detected-configuration reply is offered to all three serial-number parsers.
+            // The same user defined parameter reply is offered to all three serial-number parsers.
             // Each serial number is stored only when its own parser succeeds, so a missing module
             // leaves the previous value in place.
-            if (response.CommandType == CommandType.GetDetectedConfiguration)
+            if (response.CommandType == CommandType.GetUserDefinedParameters)
             {
                 string luminoSerialNumber;
                 bool fatalError;
@@ -1028,7 +1028,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         {
             base.PreProcessResponse(response);
             // Update gas control status
-            if (response.CommandType == CommandType.GasControlStatus && response.HasData)
+            if (response.CommandType == CommandType.GasControl && response.HasData)
             {
                 uint? oxygen;
                 uint? carbonDioxide;

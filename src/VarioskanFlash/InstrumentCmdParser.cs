@@ -416,6 +416,110 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
             values = response.Trim().Split(' ').Skip(2).ToList();
         }
 
+        /// <summary>
+        /// Parse the reply of the "Get version" command.
+        /// </summary>
+        /// <param name="response">Reply line.</param>
+        /// <param name="version">Firmware version.</param>
+        /// <param name="serialNumber">Serial number of the reader.</param>
+        /// <param name="plateTrayCode">Code of the plate tray.</param>
+        public static void ParseRpyVersion(String response, out Version version, out String serialNumber, out UInt32 plateTrayCode)
+        {
+            var trimmedResponse = response.Trim().Split(' ');
+            version = new Version(Convert.ToInt32(trimmedResponse[1]), Convert.ToInt32(trimmedResponse[2]), Convert.ToInt32(trimmedResponse[3]));
+            serialNumber = FromInstrumentString(trimmedResponse[4]);
+            plateTrayCode = Convert.ToUInt32(trimmedResponse[5]);
+        }
+
+        /// <summary>
+        /// Parse a report line of one numbered item and its value: startup checks, plate motors, motor
+        /// positions, calibration data and the other parameter tables.
+        /// </summary>
+        /// <param name="response">Report line.</param>
+        /// <param name="item">Number of the item.</param>
+        /// <param name="value">Value of the item.</param>
+        public static void ParseReportItem(String response, out Int32 item, out String value)
+        {
+            var trimmedResponse = response.Trim().Split(' ');
+            item = Convert.ToInt32(trimmedResponse[2]);
+            value = FromInstrumentString(trimmedResponse[3]);
+        }
+
+        /// <summary>
+        /// Parse a report line of a measurement method, a value and a date: result scaling factors and PMT voltages.
+        /// </summary>
+        /// <param name="response">Report line.</param>
+        /// <param name="method">Measurement method.</param>
+        /// <param name="value">Value.</param>
+        /// <param name="date">Date the value was set.</param>
+        public static void ParseReportMethodValue(String response, out MeasureMethod method, out Double value, out DateTime date)
+        {
+            var trimmedResponse = response.Trim().Split(' ');
+            method = (MeasureMethod)Convert.ToInt32(trimmedResponse[2]);
+            value = StringToFloat(trimmedResponse[3]);
+            date = FromInstrumentDateTime(trimmedResponse[4] + " " + trimmedResponse[5]);
+        }
+
+        /// <summary>
+        /// Parse a dispenser report.
+        /// </summary>
+        /// <param name="response">Report line.</param>
+        /// <param name="dispenser">Dispenser parameters.</param>
+        public static void ParseReportDispenser(String response, out DispenserProperties dispenser)
+        {
+            var values = response.Trim().Split(' ').Skip(2).Take(10).Select(value => Convert.ToInt32(value)).ToArray();
+            dispenser = new DispenserProperties
+            {
+                Dispenser = values[0], Slope = values[1], StartSpeed = values[2], TopSpeed = values[3], AspirateSpeed = values[4],
+                CutOffSpeed = values[5], SyringeSize = values[6], TipType = values[7], TipPosition = values[8], PullBackVolume = values[9],
+                WhenSet = FromInstrumentDateTime(String.Join(" ", response.Trim().Split(' ').Skip(12)))
+            };
+        }
+
+        /// <summary>
+        /// Parse a grating control report.
+        /// </summary>
+        /// <param name="response">Report line.</param>
+        /// <param name="grating">Grating.</param>
+        /// <param name="offset">Offset.</param>
+        /// <param name="homeReference">Home reference.</param>
+        /// <param name="constant">Constant.</param>
+        public static void ParseReportGratingControl(String response, out GratingControls grating, out Int32 offset, out Int32 homeReference, out Int32 constant)
+        {
+            var trimmedResponse = response.Trim().Split(' ');
+            grating = (GratingControls)Convert.ToInt32(trimmedResponse[2]);
+            offset = Convert.ToInt32(trimmedResponse[3]);
+            homeReference = Convert.ToInt32(trimmedResponse[4]);
+            constant = Convert.ToInt32(trimmedResponse[5]);
+        }
+
+        /// <summary>
+        /// Parse a heating element report.
+        /// </summary>
+        /// <param name="response">Report line.</param>
+        /// <param name="element">Heating element.</param>
+        /// <param name="heatingElement">Its parameters.</param>
+        public static void ParseReportHeatingElement(String response, out TemperatureElements element, out HeatingElement heatingElement)
+        {
+            var trimmedResponse = response.Trim().Split(' ');
+            element = (TemperatureElements)Convert.ToInt32(trimmedResponse[2]);
+            heatingElement = new HeatingElement
+            {
+                Temperature = Convert.ToInt32(trimmedResponse[3]), Offset = Convert.ToInt32(trimmedResponse[4]), Slope = Convert.ToInt32(trimmedResponse[5]),
+                SlopeStart = Convert.ToInt32(trimmedResponse[6]), LastChange = FromInstrumentDateTime(trimmedResponse[7] + " " + trimmedResponse[8])
+            };
+        }
+
+        /// <summary>
+        /// Parse the configuration report.
+        /// </summary>
+        /// <param name="response">Report line.</param>
+        /// <param name="flashLampRelativeIntensity">Relative intensity of the flash lamp.</param>
+        public static void ParseReportConfiguration(String response, out Single flashLampRelativeIntensity)
+        {
+            flashLampRelativeIntensity = StringToFloat(response.Trim().Split(' ')[2]);
+        }
+
         #endregion [Connection and reports]
 
         #region [CONFIGURATION - User defined parameters]

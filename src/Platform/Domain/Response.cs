@@ -20,6 +20,11 @@ namespace Brimerel.MIP.Platform.Domain
         public bool IsWarning { get; set; }
 
         /// <summary>
+        /// Gets or sets whether this is the final reply of its command.
+        /// </summary>
+        public bool IsExecuted { get; set; }
+
+        /// <summary>
         /// Gets or sets the status code of the final reply.
         /// </summary>
         public uint CompletionStatusCode { get; set; }

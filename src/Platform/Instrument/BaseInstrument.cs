@@ -84,6 +84,13 @@ namespace Brimerel.MIP.Platform.Instrument
             Communication.SendCommand(command);
         }
 
+        /// <summary>
+        /// Reads the next reply line of the instrument.
+        /// </summary>
+        /// <param name="timeout">How long to wait for a line.</param>
+        /// <returns>The line, or <c>null</c> when none came within the time.</returns>
+        public string ReadResponse(TimeSpan timeout) => Communication.ReadLine(timeout);
+
         /// <inheritdoc />
         public void InstrumentAsyncProcedureStart(InstrumentAsyncProcedures procedure)
         {
@@ -93,7 +100,20 @@ namespace Brimerel.MIP.Platform.Instrument
         /// <inheritdoc />
         public void InstrumentAsyncProcedureDone(InstrumentAsyncProcedures procedure, bool isError, int completionStatusCode, string errorMessage)
         {
-            ProcedureDone?.Invoke(this, new ProcedureEventArgs { Procedure = procedure, IsError = isError, CompletionStatusCode = completionStatusCode, ErrorMessage = errorMessage });
+            InstrumentAsyncProcedureDone(procedure, isError, completionStatusCode, errorMessage, null);
+        }
+
+        /// <summary>
+        /// Tells the host that a procedure has ended, with the report data it has read.
+        /// </summary>
+        /// <param name="procedure">The procedure.</param>
+        /// <param name="isError">The procedure ended with an error.</param>
+        /// <param name="completionStatusCode">Status code of its last command.</param>
+        /// <param name="errorMessage">Error text.</param>
+        /// <param name="reportDatas">Report data read.</param>
+        public void InstrumentAsyncProcedureDone(InstrumentAsyncProcedures procedure, bool isError, int completionStatusCode, string errorMessage, IList<ReportData> reportDatas)
+        {
+            ProcedureDone?.Invoke(this, new ProcedureEventArgs { Procedure = procedure, IsError = isError, CompletionStatusCode = completionStatusCode, ErrorMessage = errorMessage, ReportDatas = reportDatas });
         }
 
         /// <inheritdoc />

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Brimerel.MIP.Platform.Domain;
 
 namespace Brimerel.MIP.Platform.Instrument
@@ -16,6 +17,8 @@ namespace Brimerel.MIP.Platform.Instrument
         public int CompletionStatusCode { get; set; }
         /// <summary>Error text.</summary>
         public string ErrorMessage { get; set; }
+        /// <summary>Report data that the procedure has read.</summary>
+        public IList<ReportData> ReportDatas { get; set; }
     }
 
     /// <summary>
