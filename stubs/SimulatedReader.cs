@@ -23,6 +23,9 @@ namespace Brimerel.MIP.Reader.Alpha.Stubs
         private readonly SortedDictionary<UInt32, String> filters = new SortedDictionary<UInt32, String>();
         private readonly Dictionary<String, String> userParameters = new Dictionary<String, String>();
         private readonly Dictionary<String, String[]> arguments = new Dictionary<String, String[]>();
+        private readonly List<Double[]> plate = new List<Double[]>();
+        private readonly List<UInt32[]> points = new List<UInt32[]>();
+        private IList<UInt32> slots = new List<UInt32> { 0 };
 
         #endregion [Parameter]
 
@@ -30,8 +33,14 @@ namespace Brimerel.MIP.Reader.Alpha.Stubs
         /// Initializes a new instance of the <see cref="SimulatedReader"/> class.
         /// </summary>
         /// <param name="settingsPath">Settings file: "key = value" lines, '#' starts a comment, a repeated key adds a value.</param>
-        public SimulatedReader(String settingsPath)
+        /// <param name="platePath">Plate file: one line of numbers per row; a measured well answers with its number.</param>
+        public SimulatedReader(String settingsPath, String platePath = null)
         {
+            if (platePath != null)
+            {
+                plate.AddRange(File.ReadAllLines(platePath).Where(line => line.Trim().Length > 0 && !line.StartsWith("#"))
+                                   .Select(line => line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Select(InstrumentCmdParser.StringToFloat).Select(Convert.ToDouble).ToArray()));
+            }
             foreach (var line in File.ReadAllLines(settingsPath))
             {
                 var text = line.Split('#')[0];
@@ -224,6 +233,53 @@ namespace Brimerel.MIP.Reader.Alpha.Stubs
                 case CommandType.PlateOut:
                     PlateIn = commandType == CommandType.PlateIn;
                     break;
+                case CommandType.DefinePlate:
+                    points.Clear();
+                    break;
+                case CommandType.MeasurePoints:
+                    for (var i = 0; i + 1 < args.Length; i += 2)
+                    {
+                        points.Add(new[] { Convert.ToUInt32(args[i]), Convert.ToUInt32(args[i + 1]) });
+                    }
+                    break;
+                case CommandType.LuminoModuleFilters:
+                    slots = args.Select(arg => Convert.ToUInt32(arg)).ToList();
+                    break;
+                case CommandType.Wavelengths:
+                    slots = Slots(args.Length / 2);
+                    break;
+                case CommandType.Spectrum:
+                    slots = Slots((Convert.ToInt32(args[1]) - Convert.ToInt32(args[0])) / Convert.ToInt32(args[2]) + 1);
+                    break;
+                case CommandType.Measure:
+                    Measure(data);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Answers a measure with one line per kinetic loop, measure point and slot, in the format that the step of the
+        /// selected method reads: the value is the number of the point's well in the plate file (0 outside it).
+        /// </summary>
+        private void Measure(List<String> data)
+        {
+            String[] method, parameters;
+            var isTrfFilter = arguments.TryGetValue("MME", out method) && Convert.ToInt32(method[0]) == (int)MeasureMethod.TRF_FilterFlash;
+            var loops = arguments.TryGetValue("MPA", out parameters) ? Convert.ToUInt32(parameters[2]) : 1;
+            var time = 0;
+            for (UInt32 iteration = 0; iteration < loops; iteration++)
+            {
+                foreach (var point in points)
+                {
+                    foreach (var slot in slots)
+                    {
+                        var row = point[1] <= plate.Count ? plate[(int)point[1] - 1] : new Double[0];
+                        var value = point[0] <= row.Length ? row[point[0] - 1] : 0;
+                        time += 100;
+                        data.Add(isTrfFilter ? Line(CommandType.Measure, 0, value, time, iteration, point[1], point[0], slot, 0)
+                                             : Line(CommandType.Measure, 0, value, time, point[1], point[0], iteration, slot));
+                    }
+                }
             }
         }
 
@@ -240,6 +296,11 @@ namespace Brimerel.MIP.Reader.Alpha.Stubs
         private String Value(String key)
         {
             return Values(key).FirstOrDefault();
+        }
+
+        private static IList<UInt32> Slots(Int32 count)
+        {
+            return count > 0 ? Enumerable.Range(1, count).Select(slot => (UInt32)slot).ToList() : new List<UInt32> { 0 };
         }
 
         private static String Line(CommandType commandType, params Object[] fields)
