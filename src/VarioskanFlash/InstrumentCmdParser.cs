@@ -262,8 +262,7 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
         /// <param name="commandString">Get version command string.</param>
         public static void ParseCmdGetVersion(out CommandType commandType, out String commandString)
         {
-            commandType = CommandType.Version;
-            commandString = CommandTypeToString(commandType);
+            FormatCommand(CommandType.Version, out commandType, out commandString);
         }
 
         /// <summary>
@@ -274,8 +273,7 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
         /// <param name="commandString">Set date and time command string.</param>
         public static void ParseCmdSetDateTime(DateTime dateTime, out CommandType commandType, out String commandString)
         {
-            commandType = CommandType.SetDateTime;
-            commandString = FormatList(new Object[] { CommandTypeToString(commandType), ToInstrumentDateTime(dateTime) }, ' '.ToString());
+            FormatCommand(CommandType.SetDateTime, out commandType, out commandString, ToInstrumentDateTime(dateTime));
         }
 
         /// <summary>
@@ -287,8 +285,7 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
         /// <param name="commandString">Set temperature command string.</param>
         public static void ParseCmdSetTemperature(Double temperature, TimeSpan interval, out CommandType commandType, out String commandString)
         {
-            commandType = CommandType.SetTemperature;
-            commandString = FormatList(new Object[] { CommandTypeToString(commandType), temperature.ToString("0.0", CultureInfo.InvariantCulture), (UInt32)interval.TotalSeconds }, ' '.ToString());
+            FormatCommand(CommandType.SetTemperature, out commandType, out commandString, temperature.ToString("0.0", CultureInfo.InvariantCulture), (UInt32)interval.TotalSeconds);
         }
 
         /// <summary>
@@ -299,8 +296,7 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
         /// <param name="commandString">Stop temperature monitoring command string.</param>
         public static void ParseCmdStopTemperatureMonitoring(UInt32 temperature, out CommandType commandType, out String commandString)
         {
-            commandType = CommandType.StopTemperatureMonitoring;
-            commandString = FormatList(new Object[] { CommandTypeToString(commandType), temperature }, ' '.ToString());
+            FormatCommand(CommandType.StopTemperatureMonitoring, out commandType, out commandString, temperature);
         }
 
         /// <summary>
@@ -310,8 +306,7 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
         /// <param name="commandString">Lumino module calibration command string.</param>
         public static void ParseCmdLuminomoduleCalibration(out CommandType commandType, out String commandString)
         {
-            commandType = CommandType.LuminoModuleCalibration;
-            commandString = CommandTypeToString(commandType);
+            FormatCommand(CommandType.LuminoModuleCalibration, out commandType, out commandString);
         }
 
         /// <summary>
@@ -392,8 +387,7 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
         /// <param name="commandString">Report request command string.</param>
         public static void ParseCmdGetReport(Reports report, out CommandType commandType, out String commandString)
         {
-            commandType = CommandType.UserDefinedParameter;
-            commandString = FormatList(new Object[] { CommandTypeToString(commandType), (Int32)report }, ' '.ToString());
+            FormatCommand(CommandType.UserDefinedParameter, out commandType, out commandString, (Int32)report);
         }
 
         /// <summary>
@@ -532,10 +526,7 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
         /// <param name="commandString">Get user defined parameters command string.</param>
         public static void ParseCmdGetUserDefinedParameters(IEnumerable<String> parameterNames, out CommandType commandType, out String commandString)
         {
-            commandType = CommandType.GetUserDefinedParameters;
-            var values = new List<Object> { CommandTypeToString(commandType) };
-            values.AddRange(parameterNames.Select(ToInstrumentString));
-            commandString = FormatList(values.ToArray(), ' '.ToString());
+            FormatCommand(CommandType.GetUserDefinedParameters, out commandType, out commandString, parameterNames.Select(ToInstrumentString).ToArray());
         }
 
         /// <summary>
@@ -547,8 +538,7 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
         /// <param name="commandString">Save user defined parameter command string.</param>
         public static void ParseCmdSaveUserDefinedParameter(String name, String value, out CommandType commandType, out String commandString)
         {
-            commandType = CommandType.SaveUserDefinedParameter;
-            commandString = FormatList(new Object[] { CommandTypeToString(commandType), ToInstrumentString(name), ToInstrumentString(value) }, ' '.ToString());
+            FormatCommand(CommandType.SaveUserDefinedParameter, out commandType, out commandString, ToInstrumentString(name), ToInstrumentString(value));
         }
 
         /// <summary>
