@@ -85,7 +85,7 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
         /// </summary>
         protected virtual void ParseCmdShake(int? amplitude, out CommandType commandType, out string commandString)
         {
-            InstrumentCmdParser.ParseCmdShake(0, this.OnTime, this.OffTime, (ushort)amplitude.Value, (ushort)(this.FrequencyRPM / 60), this.Mode, out commandType, out commandString);
+            InstrumentCmdParser.ParseCmdShake(0, this.OnTime, this.OffTime, (ushort)amplitude.Value, (ushort)Platform.Common.CommonHelpers.RPMToHz(this.FrequencyRPM), this.Mode, out commandType, out commandString);
         }
     }
 }
