@@ -170,17 +170,15 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
                 commands.Enqueue(new InstrumentCommand(new CommandInformation { CommandType = commandType, CommandString = commandString },
                     () => { Instrument.SendCommand(commandString); }, CommandTimeOut));
             }
-            InstrumentCmdEventArgs lastArgs = null;
             EventHandler done = (s, e) =>
             {
-                var args = (InstrumentCmdEventArgs)e ?? lastArgs;
+                var args = (InstrumentCmdEventArgs)e;
                 reportDatas.AddRange(reports.Select(VarioInstrument.ReportGenerator.BuildData));
                 ((BaseInstrument)Instrument).InstrumentAsyncProcedureDone(InstrumentAsyncProcedures.ReadReports, args.IsError, args.CompletionStatusCode, GetErrorMessage(args), reportDatas);
             };
             if (commands.Count == 0)
             {
-                lastArgs = new InstrumentCmdEventArgs(false, false, 0);
-                done(this, null);
+                done(this, new InstrumentCmdEventArgs(false, false, 0));
             }
             else
             {
