@@ -79,8 +79,8 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         public override InstrumentCompatibility Compatibility
         {
             // CompareTo on Version also compares the revision part, so "1.00.25" and "1.0.25"
-            // parse to the same Version and compare equal; a null CurrentFWVersion compares as
-            // greater, giving Supported.
+            // parse to the same Version and compare equal; before the firmware version is read,
+            // CurrentFWVersion is 0.0.0, giving NotSupported.
             get
             {
                 // Compatibility represents feasability with the software, not the feature availability

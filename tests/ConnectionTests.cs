@@ -96,7 +96,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument.Tests
             _mapper.Execute(_mapper.Handshake());
             Assert.Equal(new[] { "VER" }, _reader.Commands);
             Assert.True(ended.Wait(TimeSpan.FromSeconds(20)));
-            Assert.False(_handshakes.Single().Success);
+            Assert.Equal((false, InstrumentCompatibility.NotSupported), (_handshakes.Single().Success, _handshakes.Single().Compatibility));
         }
 
         [Fact]
