@@ -18,9 +18,9 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         /// <summary>
         /// Initializes a new instance of the CommandMapper class.
         /// </summary>
-        /// <param name="instument"></param>
-        public CommandMapper(IInstrument instument)
-            : base(instument) { }
+        /// <param name="instrument"></param>
+        public CommandMapper(IInstrument instrument)
+            : base(instrument) { }
 
         /// <summary>
         /// Retrieves the specific instrument object.
@@ -38,7 +38,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         public override Queue<IInstrumentCommand> GetPlateMoveToDefault()
         {
             Queue<IInstrumentCommand> commands = new Queue<IInstrumentCommand>();
-            InstrumentCommand command = CreatePlateMovementToDefaultommand();
+            InstrumentCommand command = CreatePlateMovementToDefaultCommand();
             commands.Enqueue(command);
             return commands;
         }
@@ -47,14 +47,14 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         /// Builds a plate-move command with no shaking and the same arguments (100, 0) that the
         /// handshake and the goodbye sequence use.
         /// </summary>
-        private InstrumentCommand CreatePlateMovementToDefaultommand()
+        private InstrumentCommand CreatePlateMovementToDefaultCommand()
         {
             string cmdStringPlateMovement = null;
-            CommandType CommandTypePltM;
+            CommandType commandTypePlateMovement;
             // The command string is formatted here, when the queue is built, and the lambda only
             // sends that prepared string later.
-            InstrumentCmdParser.SetPlateMoveParameters((uint)ShakeTypes.SHAKE_TYPE_NO_SHAKING, 100, 0, out CommandTypePltM, out cmdStringPlateMovement);
-            var instrCommandInfo = new CommandInformation() { CommandType = CommandTypePltM };
+            InstrumentCmdParser.SetPlateMoveParameters((uint)ShakeTypes.SHAKE_TYPE_NO_SHAKING, 100, 0, out commandTypePlateMovement, out cmdStringPlateMovement);
+            var instrCommandInfo = new CommandInformation() { CommandType = commandTypePlateMovement };
             return new InstrumentCommand(instrCommandInfo, () =>
             {
                 Instrument.SendCommand(cmdStringPlateMovement);
@@ -83,53 +83,53 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             string cmdStringPlateMovement = null;
             string cmdStringStatusReport = null;
 
-            CommandType temp_Command;
-            InstrumentCmdParser.ParseCmdGetVersion(out temp_Command, out cmdString);
-            var command = new InstrumentCommand(new CommandInformation { CommandType = temp_Command },
+            CommandType commandTypeVersion;
+            InstrumentCmdParser.ParseCmdGetVersion(out commandTypeVersion, out cmdString);
+            var command = new InstrumentCommand(new CommandInformation { CommandType = commandTypeVersion },
                 () => { Instrument.SendCommand(cmdString); }, CommandTimeOut);
             commands.Enqueue(command);
             commands.Enqueue(CreateEAKCommand());
 
-            CommandType temp_Command2;
+            CommandType commandTypeTime;
             // The clock value is taken when the queue is built, not when the command is sent, so a
             // long wait before sending leaves the instrument clock behind by that long.
-            InstrumentCmdParser.ParseCmdSetDateTime(DateTime.Now, out temp_Command2, out cmdStringTime);
-            var command2 = new InstrumentCommand(new CommandInformation { CommandType = temp_Command2 },
+            InstrumentCmdParser.ParseCmdSetDateTime(DateTime.Now, out commandTypeTime, out cmdStringTime);
+            var command2 = new InstrumentCommand(new CommandInformation { CommandType = commandTypeTime },
                 () => { Instrument.SendCommand(cmdStringTime); }, CommandTimeOut);
             commands.Enqueue(command2);
 
             // retrieve available measurement methods since this is a new product...
             AlphaInstrument.ClearMeasurementMethods();
-            CommandType tempCommand3;
-            InstrumentCmdParser.ParseCmdGetAvailableMeasurementMethods(out tempCommand3, out cmdStringMeasurementMethods);
-            var command3 = new InstrumentCommand(new CommandInformation { CommandType = tempCommand3 },
+            CommandType commandTypeMeasurementMethods;
+            InstrumentCmdParser.ParseCmdGetAvailableMeasurementMethods(out commandTypeMeasurementMethods, out cmdStringMeasurementMethods);
+            var command3 = new InstrumentCommand(new CommandInformation { CommandType = commandTypeMeasurementMethods },
                 () => { Instrument.SendCommand(cmdStringMeasurementMethods); }, CommandTimeOut);
             commands.Enqueue(command3);
 
 
             // retrieve detected configuration
             AlphaInstrument.DetectedHardware = null;
-            CommandType tempCommand;
-            InstrumentCmdParser.ParseCmdGetDetectedConfiguration(out tempCommand, out cmdStringDetectedConfiguration);
-            var command_det = new InstrumentCommand(new CommandInformation { CommandType = tempCommand },
+            CommandType commandTypeDetectedConfiguration;
+            InstrumentCmdParser.ParseCmdGetDetectedConfiguration(out commandTypeDetectedConfiguration, out cmdStringDetectedConfiguration);
+            var command_det = new InstrumentCommand(new CommandInformation { CommandType = commandTypeDetectedConfiguration },
                 () => { Instrument.SendCommand(cmdStringDetectedConfiguration); }, CommandTimeOut);
             commands.Enqueue(command_det);
 
 
             // retrieve dispenser layout so the commands will have volume default
             AlphaInstrument.ClearDispensers();
-            CommandType Temp_Command;
-            InstrumentCmdParser.ParseCmdGetDispenserReports(out Temp_Command, out cmdStringDispensers);
-            var command5 = new InstrumentCommand(new CommandInformation { CommandType = Temp_Command },
+            CommandType commandTypeDispensers;
+            InstrumentCmdParser.ParseCmdGetDispenserReports(out commandTypeDispensers, out cmdStringDispensers);
+            var command5 = new InstrumentCommand(new CommandInformation { CommandType = commandTypeDispensers },
                 () => { Instrument.SendCommand(cmdStringDispensers); }, CommandTimeOut);
             commands.Enqueue(command5);
 
             // retrieve Startup Checks Information Status report (first time)
-            ((BaseInstrument)AlphaInstrument).ClearStartupChecks();
+            AlphaInstrument.ClearStartupChecks();
             AlphaInstrument.ReportGenerator.ClearStartupChecks();
-            CommandType temp_GetStartupCheck;
-            InstrumentCmdParser.ParseCmdGetStartupStatus(out temp_GetStartupCheck, out cmdStringStartupChecks);
-            var commandgetStartupCheck = new InstrumentCommand(new CommandInformation { CommandType = temp_GetStartupCheck },
+            CommandType commandTypeStartupChecks;
+            InstrumentCmdParser.ParseCmdGetStartupStatus(out commandTypeStartupChecks, out cmdStringStartupChecks);
+            var commandgetStartupCheck = new InstrumentCommand(new CommandInformation { CommandType = commandTypeStartupChecks },
                 () => { Instrument.SendCommand(cmdStringStartupChecks); }, CommandTimeOut);
             commands.Enqueue(commandgetStartupCheck);
 
@@ -137,54 +137,54 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             //retrieve  the result scale factor during the handshake.
             AlphaInstrument.LuminoScalingFactor = null; //reset the value before getting the new scale factor
             AlphaInstrument.ReportGenerator.ClearResultScalingFactors(); //reset the values before getting the new scale factor
-            CommandType tempReportScaling;
-            InstrumentCmdParser.ParseCmdGetResultScalingFactors(out tempReportScaling, out cmdStringResultScalingFactors);
-            var command6 = new InstrumentCommand(new CommandInformation { CommandType = tempReportScaling },
+            CommandType commandTypeResultScalingFactors;
+            InstrumentCmdParser.ParseCmdGetResultScalingFactors(out commandTypeResultScalingFactors, out cmdStringResultScalingFactors);
+            var command6 = new InstrumentCommand(new CommandInformation { CommandType = commandTypeResultScalingFactors },
                 () => { Instrument.SendCommand(cmdStringResultScalingFactors); }, CommandTimeOut);
             commands.Enqueue(command6);
 
             AlphaInstrument.LumiSensOffsetCalibrationDate = null;
             AlphaInstrument.ReportGenerator.ClearMechAndElectParamsPlateMotors();
-            CommandType tempReportMechAndElectParams;
-            InstrumentCmdParser.ParseCmdGetMechAndElectParamsPlateMotors(out tempReportMechAndElectParams, out cmdStringMechAndElectParams);
-            var command7 = new InstrumentCommand(new CommandInformation { CommandType = tempReportMechAndElectParams },
+            CommandType commandTypeMechAndElectParams;
+            InstrumentCmdParser.ParseCmdGetMechAndElectParamsPlateMotors(out commandTypeMechAndElectParams, out cmdStringMechAndElectParams);
+            var command7 = new InstrumentCommand(new CommandInformation { CommandType = commandTypeMechAndElectParams },
                 () => { Instrument.SendCommand(cmdStringMechAndElectParams); }, CommandTimeOut);
             commands.Enqueue(command7);
 
 
-            CommandType commandTypeSTemperat;
+            CommandType commandTypeSetTemperature;
             // int.MinValue means no incubator temperature has been set, and no set-temperature
             // command is queued. The stored value is in tenths of a degree, so 370 is sent as
             // 37.0.
             if (AlphaInstrument.IncubatorSetTemperature != int.MinValue)
             {
-                InstrumentCmdParser.ParseCmdSetTemperature(Convert.ToDouble(AlphaInstrument.IncubatorSetTemperature / 10d), AlphaInstrument.SetTemperatureInterval, out commandTypeSTemperat, out cmdStringTemperature);
-                var set_temperature_command = new InstrumentCommand(new CommandInformation { CommandType = commandTypeSTemperat },
+                InstrumentCmdParser.ParseCmdSetTemperature(AlphaInstrument.IncubatorSetTemperature / 10d, AlphaInstrument.SetTemperatureInterval, out commandTypeSetTemperature, out cmdStringTemperature);
+                var set_temperature_command = new InstrumentCommand(new CommandInformation { CommandType = commandTypeSetTemperature },
                 () => { Instrument.SendCommand(cmdStringTemperature); }, CommandTimeOut);
                 commands.Enqueue(set_temperature_command);
             }
 
             // set plate movement params to 0, because there is no auto plate out and no auto plate inwards ! in handshake time.
             CommandType commandPlatemov;
-            InstrumentCmdParser.SetPlateMoveParameters(((uint)ShakeTypes.SHAKE_TYPE_NO_SHAKING), 100, 0, out commandPlatemov, out cmdStringPlateMovement);
+            InstrumentCmdParser.SetPlateMoveParameters((uint)ShakeTypes.SHAKE_TYPE_NO_SHAKING, 100, 0, out commandPlatemov, out cmdStringPlateMovement);
 
             var platemovementcmd = new InstrumentCommand(new CommandInformation { CommandType = commandPlatemov },
             () => { Instrument.SendCommand(cmdStringPlateMovement); }, CommandTimeOut);
             commands.Enqueue(platemovementcmd);
 
             // report activation && polling timer start there...
-            CommandType TempSetStatusReportingON;
-            InstrumentCmdParser.ParseCmdSetStatusReporting(true, out TempSetStatusReportingON, out cmdStringStatusReport);
-            var StatusReportON_cmd = new InstrumentCommand(new CommandInformation { CommandType = TempSetStatusReportingON },
+            CommandType commandTypeStatusReportOn;
+            InstrumentCmdParser.ParseCmdSetStatusReporting(true, out commandTypeStatusReportOn, out cmdStringStatusReport);
+            var statusReportOnCommand = new InstrumentCommand(new CommandInformation { CommandType = commandTypeStatusReportOn },
                 () => { Instrument.SendCommand(cmdStringStatusReport); }, CommandTimeOut);
             // The module-dependent commands (filters, serial numbers, lumino report) are added
             // only after this command has executed, because they depend on hardware flags filled
             // from earlier replies.
-            StatusReportON_cmd.Executed += (s, e) =>
+            statusReportOnCommand.Executed += (s, e) =>
             {
                 NextCommands.Enqueue(OptionalHandshakeCommands());
             };
-            commands.Enqueue(StatusReportON_cmd);
+            commands.Enqueue(statusReportOnCommand);
 
             // Together with the timer, this flag lets HandleReplyData record an error as
             // ErrorDuringHandshake. The timer runs for 10000 ms, that is 10 s.
@@ -228,7 +228,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             // outside 0 to 65535.
             if (AlphaInstrument.IncubatorSetTemperature != int.MinValue && (!isAppShutdown))
             {
-                InstrumentCmdParser.ParseCmdStopTemperatureMonitoring((uint)Convert.ToUInt16(AlphaInstrument.IncubatorSetTemperature), out commandTypeStopTemp, out cmdStringTem);
+                InstrumentCmdParser.ParseCmdStopTemperatureMonitoring(Convert.ToUInt16(AlphaInstrument.IncubatorSetTemperature), out commandTypeStopTemp, out cmdStringTem);
             }
             else
             {
@@ -293,10 +293,10 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             var commands = new Queue<IInstrumentCommand>();
             string temperatureCmdString = null;
 
-            if (((BaseInstrument)AlphaInstrument).GetInstrument().IncubatorSetTemperature != int.MinValue)
+            if (AlphaInstrument.GetInstrument().IncubatorSetTemperature != int.MinValue)
             {
                 CommandType commandTypeTemperature;
-                InstrumentCmdParser.ParseCmdSetTemperature(Convert.ToDouble(AlphaInstrument.IncubatorSetTemperature / 10d), AlphaInstrument.SetTemperatureInterval, out commandTypeTemperature, out temperatureCmdString);
+                InstrumentCmdParser.ParseCmdSetTemperature(AlphaInstrument.IncubatorSetTemperature / 10d, AlphaInstrument.SetTemperatureInterval, out commandTypeTemperature, out temperatureCmdString);
                 var temperatureCommand = new InstrumentCommand(new CommandInformation { CommandType = commandTypeTemperature },
                     () => { Instrument.SendCommand(temperatureCmdString); }, CommandTimeOut);
                 commands.Enqueue(temperatureCommand);
@@ -373,7 +373,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                 {
                     Instrument.InstrumentAsyncProcedureDone(InstrumentAsyncProcedures.LATModuleCalibration, args.IsError,
                                                                 args.CompletionStatusCode,
-                                                                ((BaseInstrument)AlphaInstrument).GetErrorMessage(args.CompletionStatusCode, args.IsError, args.IsWarning, true));
+                                                                AlphaInstrument.GetErrorMessage(args.CompletionStatusCode, args.IsError, args.IsWarning, true));
                     return;
                 }
                 // The status code is recorded only on success, because the error path has already
@@ -408,7 +408,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                 {
                     Instrument.InstrumentAsyncProcedureDone(InstrumentAsyncProcedures.LATModuleCalibration, args.IsError,
                                                                 args.CompletionStatusCode,
-                                                                ((BaseInstrument)AlphaInstrument).GetErrorMessage(args.CompletionStatusCode, args.IsError, args.IsWarning, true));
+                                                                AlphaInstrument.GetErrorMessage(args.CompletionStatusCode, args.IsError, args.IsWarning, true));
                     return;
                 }
                 Instrument.AddInstrumentStatusCode(args.CompletionStatusCode);
@@ -531,7 +531,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                     var args = e as InstrumentCmdEventArgs;
                     Instrument.InstrumentAsyncProcedureDone(InstrumentAsyncProcedures.LATModuleCalibration, args.IsError,
                                                                 args.CompletionStatusCode,
-                                                                ((BaseInstrument)AlphaInstrument).GetErrorMessage(args.CompletionStatusCode, args.IsError, args.IsWarning, true));
+                                                                AlphaInstrument.GetErrorMessage(args.CompletionStatusCode, args.IsError, args.IsWarning, true));
 
                 };
                 commands.Enqueue(cmdGetLuminoReport);
@@ -541,7 +541,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                 const int latLuminoModuleNotInstalled = 32;
                 Instrument.InstrumentAsyncProcedureDone(InstrumentAsyncProcedures.LATModuleCalibration, true,
                                                             latLuminoModuleNotInstalled,
-                                                            ((BaseInstrument)AlphaInstrument).GetErrorMessage(latLuminoModuleNotInstalled, true, false, true));
+                                                            AlphaInstrument.GetErrorMessage(latLuminoModuleNotInstalled, true, false, true));
             }
             return commands;
         }
@@ -645,9 +645,8 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         /// </summary>
         private void GetGasControlParameters(out int? targetOxygen, out int? targetCarbonDioxide)
         {
-            var inst = AlphaInstrument;
-            targetOxygen = inst.GasControlTargetOxygenLevel;
-            targetCarbonDioxide = inst.GasControlTargetCarbonDioxideLevel;
+            targetOxygen = AlphaInstrument.GasControlTargetOxygenLevel;
+            targetCarbonDioxide = AlphaInstrument.GasControlTargetCarbonDioxideLevel;
         }
         #region Response Handling Utilities
         /// <summary>
@@ -703,7 +702,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                     uint wavelength;
                     uint bandwidth;
                     string description;
-                    System.DateTime timestamp;
+                    DateTime timestamp;
                     uint extensionStatus;
                     InstrumentCmdParser.ParseReportLatModuleUserFilterResponse(response.ResponseString, out position, out wavelength, out bandwidth, out description, out timestamp, out extensionStatus);
                     AlphaInstrument.AddFilter((int)position, description, (int)wavelength, (int)bandwidth, timestamp);
@@ -735,10 +734,10 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                 if (InstrumentCmdParser.GetReportFormat(response.ResponseString) == Reports.ReferencePhotodiodeSpec)
                 {
 
-                    uint instTemp; // instrument temperature, this is the same for REFPDSPEC and PMTLINEARCORRTABLE
+                    uint wavelength;
                     float value;
-                    InstrumentCmdParser.ParseReportReferencePhotodiodeSpec(response.ResponseString, out instTemp, out value);
-                    ((ReportDataBuilder)(AlphaInstrument.ReportGenerator)).AddRefChannelPhotodiodeRelativeSpec(instTemp, value);
+                    InstrumentCmdParser.ParseReportReferencePhotodiodeSpec(response.ResponseString, out wavelength, out value);
+                    ((ReportDataBuilder)(AlphaInstrument.ReportGenerator)).AddRefChannelPhotodiodeRelativeSpec(wavelength, value);
                 }
                 else if (InstrumentCmdParser.GetReportFormat(response.ResponseString) == Reports.MeasurementParamsADConverterPosSteps)
                 {
@@ -751,10 +750,10 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                 else if (InstrumentCmdParser.GetReportFormat(response.ResponseString) == Reports.PMTLinearityCorrectionTables)
                 {
                     InstrumentCmdParser.ExpandedDynamicRangePMTVoltages voltage;
-                    uint instTemp; // instrument temperature, this is the same for REFPDSPEC and PMTLINEARCORRTABLE
+                    uint percent;
                     float value;
-                    InstrumentCmdParser.ParseReportPmtLinearityCorrectionTables(response.ResponseString, out voltage, out instTemp, out value);
-                    ((ReportDataBuilder)(AlphaInstrument.ReportGenerator)).AddPmtLinearityCorrectionTable(voltage, instTemp, value);
+                    InstrumentCmdParser.ParseReportPmtLinearityCorrectionTables(response.ResponseString, out voltage, out percent, out value);
+                    ((ReportDataBuilder)(AlphaInstrument.ReportGenerator)).AddPmtLinearityCorrectionTable(voltage, percent, value);
                 }
                 else if (InstrumentCmdParser.GetReportFormat(response.ResponseString) == Reports.BandwidthSelection)
                 {
@@ -781,8 +780,8 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                 }
                 else if (InstrumentCmdParser.GetReportFormat(response.ResponseString) == Reports.SubModuleInformation)
                 {
-                    var moduleId = 0U;
-                    List<string> moduleSerials = null;
+                    uint moduleId;
+                    List<string> moduleSerials;
                     InstrumentCmdParser.ParseReportSubModuleInformation(response.ResponseString, out moduleId, out moduleSerials);
                     ((ReportDataBuilder)(AlphaInstrument.ReportGenerator)).AddSubModuleInfo(moduleId, moduleSerials);
                 }
@@ -811,7 +810,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                 else if (InstrumentCmdParser.GetReportFormat(response.ResponseString) == Reports.GasControlParameters)
                 {
                     InstrumentCmdParser.GasControlModuleTypes type;
-                    List<int> parameters = new List<int>();
+                    List<int> parameters;
                     InstrumentCmdParser.ParseReportGasControlParameters(response.ResponseString, out type, out parameters);
                     ((ReportDataBuilder)(AlphaInstrument.ReportGenerator)).AddGasControlParameter(type, parameters);
                 }
@@ -870,7 +869,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                     case 10U:
                     case 11U:
                     case 12U:
-                        hardwareInfo.Add((MeasureMethod)(int)feature);
+                        hardwareInfo.Add((MeasureMethod)feature);
                         continue;
                     case 13U:
                         gasControlModulePresent = true;
