@@ -803,7 +803,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                     string filter;
                     uint gain;
                     long value;
-                    InstrumentCmdParser.ParseReportLastEightAGConversions(response.ResponseString, out filter, out gain, out value);
+                    InstrumentCmdParser.ParseReportLastEightADConversions(response.ResponseString, out filter, out gain, out value);
                     ((ReportDataBuilder)(AlphaInstrument.ReportGenerator)).AddLastEightADConversion(filter, gain, value);
                 }
 

@@ -251,7 +251,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             // Reports are disabled by sending an interval of DisableReportsValue (0) as a third
             // argument. The other branch sends only the two targets, leaving the interval at the
             // instrument's current setting.
-            if (disableReports == true)
+            if (disableReports)
             {
                 commandString = FormatGasCommand(targetOxygen, targetCarbonDioxide, DisableReportsValue);
             }
@@ -702,7 +702,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             // The detected configuration request is the user defined parameter command with the
             // number 46. The other report requests in this region use 41-45 and 49, and that
             // number alone selects which report the instrument returns.
-            commandString = String.Format("{0} {1}", CommandTypeToString(commandType), 46);
+            commandString = String.Format("{0} {1}", CommandTypeToString(commandType), (int)Reports.DetectedConfiguration);
         }
 
         /// <summary>
@@ -824,7 +824,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         public static void ParseCmdLastSuccessCalibrationPhase(out CommandType commandType, out String commandString)
         {
             commandType = CommandType.UserDefinedParameter;
-            commandString = String.Format("{0} {1}", CommandTypeToString(commandType), 41);
+            commandString = String.Format("{0} {1}", CommandTypeToString(commandType), (int)Reports.LastSuccessCalibrationPhase);
         }
 
         /// <summary>
@@ -849,7 +849,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         public static void ParseCmdGetSubModuleInformation(out CommandType commandType, out String commandString)
         {
             commandType = CommandType.UserDefinedParameter;
-            commandString = String.Format("{0} {1}", CommandTypeToString(commandType), 42);
+            commandString = String.Format("{0} {1}", CommandTypeToString(commandType), (int)Reports.SubModuleInformation);
         }
 
         /// <summary>
@@ -888,7 +888,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         public static void ParseCmdGetFlashDarkCorrections(out CommandType commandType, out String commandString)
         {
             commandType = CommandType.UserDefinedParameter;
-            commandString = String.Format("{0} {1}", CommandTypeToString(commandType), 43);
+            commandString = String.Format("{0} {1}", CommandTypeToString(commandType), (int)Reports.FlashDarkCorrection);
         }
 
         /// <summary>
@@ -930,7 +930,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         public static void ParseCmdGetAlphaScreenLEDCurrent(out CommandType commandType, out String commandString)
         {
             commandType = CommandType.UserDefinedParameter;
-            commandString = String.Format("{0} {1}", CommandTypeToString(commandType), 44);
+            commandString = String.Format("{0} {1}", CommandTypeToString(commandType), (int)Reports.AlphaScreenLEDCurrent);
         }
 
         /// <summary>
@@ -946,29 +946,25 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         }
 
         /// <summary>
-        /// Parse the "Get last eight AG conversions" command.
+        /// Parse the "Get last eight AD conversions" command.
         /// </summary>
-        /// <param name="commandType">Get last eight AG conversions command type.</param>
-        /// <param name="commandString">Get last eight AG conversions command string.</param>
-        public static void ParseCmdGetLastEightAGConversions(out CommandType commandType, out String commandString)
+        /// <param name="commandType">Get last eight AD conversions command type.</param>
+        /// <param name="commandString">Get last eight AD conversions command string.</param>
+        public static void ParseCmdGetLastEightADConversions(out CommandType commandType, out String commandString)
         {
             commandType = CommandType.UserDefinedParameter;
-            commandString = String.Format("{0} {1}", CommandTypeToString(commandType), 45);
+            commandString = String.Format("{0} {1}", CommandTypeToString(commandType), (int)Reports.LastEightADConversions);
         }
 
         /// <summary>
-        /// Parse the last eight ag conversions report.
+        /// Parse the last eight ad conversions report.
         /// </summary>
         /// <param name="response">String to parse.</param>
-        /// <param name="channel">Channel of the AG conversion.</param>
-        /// <param name="gain">Gain of the AG conversion.</param>
-        /// <param name="result">Result of the AG conversion.</param>
-        public static void ParseReportLastEightAGConversions(string response, out String channel, out UInt32 gain, out Int64 result)
+        /// <param name="channel">Channel of the AD conversion.</param>
+        /// <param name="gain">Gain of the AD conversion.</param>
+        /// <param name="result">Result of the AD conversion.</param>
+        public static void ParseReportLastEightADConversions(string response, out String channel, out UInt32 gain, out Int64 result)
         {
-            // This split result is not used; the three fields are cut out of the raw response by
-            // label position instead.
-            var trimmedResponse = response.Trim().Split(' ');
-
             // not able to do it with the split because the data string is messed up
 
             var indexOfChannel = response.IndexOf("Channel: "); // format is "Channel: x-xx Gain: x-xx AD result: x-xx"; x means number
@@ -994,7 +990,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         public static void ParseCmdGetGasControlParameters(out CommandType commandType, out String commandString)
         {
             commandType = CommandType.UserDefinedParameter;
-            commandString = String.Format("{0} {1}", CommandTypeToString(commandType), 49);
+            commandString = String.Format("{0} {1}", CommandTypeToString(commandType), (int)Reports.GasControlParameters);
         }
 
         /// <summary>
@@ -1045,7 +1041,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         /// <param name="targetCarbonDioxide">Target carbon dioxide value.</param>
         private static String FormatGasCommand(UInt32 targetOxygen, UInt32 targetCarbonDioxide)
         {
-            return FormatList(new Object[] { CommandTypeToString(CommandType.GasControl), targetOxygen, targetCarbonDioxide }, ' '.ToString());
+            return FormatList(new Object[] { CommandTypeToString(CommandType.GasControl), targetOxygen, targetCarbonDioxide }, " ");
         }
         
         /// <summary>
@@ -1062,7 +1058,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                                              targetOxygen,
                                              targetCarbonDioxide,
                                              reportInterval },
-                              ' '.ToString());
+                              " ");
         }
 
         /// <summary>
@@ -1124,7 +1120,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                                              ToInstrumentString(description), //
                                              ToInstrumentDateTime(timestamp), //
                                              technology },
-                              ' '.ToString());
+                              " ");
         }
 
         /// <summary>
@@ -1142,7 +1138,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                                              excitation,
                                              delay,
                                              integration },
-                              ' '.ToString());
+                              " ");
         }
 
         /// <summary>
@@ -1154,7 +1150,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             return FormatList(new Object[] { CommandTypeToString(CommandType.ExtendedDynamicRange),
                                              14,
                                              aperture },
-                              ' '.ToString());
+                              " ");
         }
         #endregion  [Private helpers]
     }

@@ -101,7 +101,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument.Tests
         public void ReportRequests()
         {
             var requests = new Formatter[] { Parser.ParseCmdLastSuccessCalibrationPhase, Parser.ParseCmdGetSubModuleInformation, Parser.ParseCmdGetFlashDarkCorrections,
-                                             Parser.ParseCmdGetAlphaScreenLEDCurrent, Parser.ParseCmdGetLastEightAGConversions, Parser.ParseCmdGetDetectedConfiguration, Parser.ParseCmdGetGasControlParameters };
+                                             Parser.ParseCmdGetAlphaScreenLEDCurrent, Parser.ParseCmdGetLastEightADConversions, Parser.ParseCmdGetDetectedConfiguration, Parser.ParseCmdGetGasControlParameters };
             Assert.Equal(new[] { "UDP 41", "UDP 42", "UDP 43", "UDP 44", "UDP 45", "UDP 46", "UDP 49" }, requests.Select(r => Format(r, CommandType.UserDefinedParameter)));
         }
 
@@ -145,9 +145,9 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument.Tests
             Assert.Equal((Parser.FlashDarkCorrections.BelowPlateRef, -120L), (channel, correction));
             Parser.ParseReportAlphaScreenLEDCurrent("REP 44 12.5", out var ledCurrent);
             Assert.Equal(12.5f, ledCurrent);
-            Parser.ParseReportLastEightAGConversions("REP 45 Channel: 1-02 Gain: 3 AD result: 450", out var adChannel, out var gain, out var result);
+            Parser.ParseReportLastEightADConversions("REP 45 Channel: 1-02 Gain: 3 AD result: 450", out var adChannel, out var gain, out var result);
             Assert.Equal(("1-02", 3u, 450L), (adChannel, gain, result));
-            Parser.ParseReportLastEightAGConversions("Channel: 12-3 Gain: 1 AD result: -7", out adChannel, out _, out _);
+            Parser.ParseReportLastEightADConversions("Channel: 12-3 Gain: 1 AD result: -7", out adChannel, out _, out _);
             Assert.Equal("12-3", adChannel);
         }
     }
