@@ -47,7 +47,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         {
             get
             {
-                var step = ((AlphaFilterMeasurementStep)this.DomainStep);
+                var step = (AlphaFilterMeasurementStep)this.DomainStep;
                 var positions = new List<uint>();
 
                 // Positions are sent in the order GetFilters returns them, and no entry is
@@ -164,7 +164,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             string commandString;
             InstrumentCmdParser.FormatSetAlphaTimingParametersCommand(this.ExcitationTime, this.Delay, this.IntegrationTime, out commandType, out commandString);
 
-            return new CommandInformation { CommandType = commandType, CommandString = commandString }; ;
+            return new CommandInformation { CommandType = commandType, CommandString = commandString };
         }
 
         /// <inheritdoc />

@@ -49,7 +49,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         {
             get
             {
-                var step = ((LuminometricMeasurementStep)this.DomainStep);
+                var step = (LuminometricMeasurementStep)this.DomainStep;
                 var positions = new List<uint>();
 
                 // Normal mode returns an empty list, and CreateWavelengthSelectionCmd sends the

@@ -74,8 +74,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             get
             {
                 TRFFilterMeasurementStep domainStep = this.DomainStep as TRFFilterMeasurementStep;
-                LuminometricDynamicRangeType dynamicRange = domainStep.DynamicRange;
-                return dynamicRange;
+                return domainStep.DynamicRange;
             }
         }
 
@@ -202,8 +201,8 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                     this.GetWellAndWellPoint( column, row, out currentWellX, out currentWellY, out currentWellPointX, out currentWellPointY );
                     meaData.WellX = ( int ) currentWellX;
                     meaData.WellY = ( int ) currentWellY;
-                    meaData.WellPointX = ( int ) currentWellPointX;
-                    meaData.WellPointY = ( int ) currentWellPointY;
+                    meaData.WellPointX = currentWellPointX;
+                    meaData.WellPointY = currentWellPointY;
 
                     // Iteration
                     this.CurrentInstrumentIteration = ( int ) measurement;
@@ -219,8 +218,8 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
 
         protected ICommandInformation CreateSelectWavelengthsCmd()
         {
-            CommandType      commandType = default( CommandType );
-            string           command     = default( string );
+            CommandType      commandType;
+            string           command;
 
             // The filter positions are sent in FilterPositions order, so the instrument reads them
             // in the same sequence as the timings.
@@ -228,13 +227,11 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                                                                    out commandType,
                                                                    out command );
 
-            ICommandInformation cmd = new CommandInformation
+            return new CommandInformation
             {
                 CommandType      = commandType,
                 CommandString    = command
             };
-
-            return cmd;
         }
 
         protected ICommandInformation CreateSetTRFTimingsCmd()
@@ -254,13 +251,11 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                 throw new ArgumentOutOfRangeException( string.Format( "ERROR: {0}", errString ) );
             }
 
-            ICommandInformation cmd = new CommandInformation
+            return new CommandInformation
             {
                 CommandType      = commandType,
                 CommandString    = command
             };
-            
-            return cmd;
         }
 
         private void SetFilters()
