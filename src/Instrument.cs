@@ -209,17 +209,16 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         /// </returns>
         public override PlatformDomain.Instrument GetInstrument()
         {
-            PlatformDomain.Instrument instrument = null;
             // Every call makes new Ids for the instrument and all its modules, so two descriptions
             // of the same reader never share Ids.
-            instrument = new PlatformDomain.Instrument() { 
+            var instrument = new PlatformDomain.Instrument() { 
                 Id = Guid.NewGuid(), 
                 InstrumentType = Type,
                 SerialNumber = SerialNumber, 
                 AutoPrimeSetting = AutoPrimeSetting, 
-                MajorVersion = System.Convert.ToInt16(MajorVersion), 
-                MinorVersion = System.Convert.ToInt16(MinorVersion), 
-                Build = System.Convert.ToInt16(Build) };
+                MajorVersion = Convert.ToInt16(MajorVersion), 
+                MinorVersion = Convert.ToInt16(MinorVersion), 
+                Build = Convert.ToInt16(Build) };
 
             // Plate loader cassette
             var trayType = new InstrumentModule { Id = Guid.NewGuid(), InstrumentModuleType = InstrumentModuleType.PlateLoader };

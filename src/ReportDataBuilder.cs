@@ -98,7 +98,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         public Dictionary<InstrumentCmdParser.GasControlModuleTypes, List<int>> GasControlParameters => _gasControlParameters;
         public List<Tuple<uint, float>> RefChannelPhotodiodeRelativeSpec => _refChannelPhotodiodeRelativeSpec;
         public Dictionary<InstrumentCmdParser.ExpandedDynamicRangePMTVoltages, List<Tuple<uint, float>>> PmtLinearityCorrectionTables => _pmtLinearityCorrectionTables;
-        public Dictionary<InstrumentCmdParser.FlashDarkCorrections, long> FlashDarkCorrectins => _flashDarkCorrections;
+        public Dictionary<InstrumentCmdParser.FlashDarkCorrections, long> FlashDarkCorrections => _flashDarkCorrections;
         public Dictionary<int, Tuple<string, uint, long>> LastEightADConversions => _lastEightADConversions;
 
         #endregion
@@ -639,9 +639,9 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
 
                     measurementParamsData = new Dictionary<string, string>();
                     measurementParamsSection = new ReportSection();
-                    foreach (var nanoDrop in MeasurementParamsDynRangeVoltagesEmission)
+                    foreach (var emissionVoltage in MeasurementParamsDynRangeVoltagesEmission)
                     {
-                        measurementParamsData.Add(Vario_Instrument.ResourceManager.GetString(nanoDrop.Key.ToString()), nanoDrop.Value.ToString());
+                        measurementParamsData.Add(Vario_Instrument.ResourceManager.GetString(emissionVoltage.Key.ToString()), emissionVoltage.Value.ToString());
                     }
 
                     measurementParamsSection.Data = measurementParamsData;
@@ -998,7 +998,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
 
                     mechAndElectParamsData = new Dictionary<string, string>();
                     mechAndElectParamsSection = new ReportSection();
-                    foreach (var correction in FlashDarkCorrectins)
+                    foreach (var correction in FlashDarkCorrections)
                     {
                         // The two LAT channels are listed only when the Lumino base module is
                         // installed; every other channel is always listed.
