@@ -8,7 +8,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
     /// </summary>
     public class HardwareInfo
     {
-        private List<Brimerel.MIP.Platform.Domain.MeasureMethod> _measurementMethods = new List<Brimerel.MIP.Platform.Domain.MeasureMethod>();
+        private List<Brimerel.MIP.Platform.Domain.MeasureMethod> _measurementMethods;
 
         public HardwareInfo( IEnumerable<Brimerel.MIP.Platform.Domain.MeasureMethod> methods, bool isGasControlModulePresent, bool dispenser1Present, bool dispenser2Present )
         {
