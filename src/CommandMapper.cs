@@ -787,10 +787,10 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                 }
                 else if (InstrumentCmdParser.GetReportFormat(response.ResponseString) == Reports.FlashDarkCorrection)
                 {
-                    InstrumentCmdParser.FlashDarkCorrections filter;
+                    InstrumentCmdParser.FlashDarkCorrections channel;
                     long value;
-                    InstrumentCmdParser.ParseReportFlashDarkCorrections(response.ResponseString, out filter, out value);
-                    ((ReportDataBuilder)(AlphaInstrument.ReportGenerator)).AddFlashDarkCorrection(filter, value);
+                    InstrumentCmdParser.ParseReportFlashDarkCorrections(response.ResponseString, out channel, out value);
+                    ((ReportDataBuilder)(AlphaInstrument.ReportGenerator)).AddFlashDarkCorrection(channel, value);
                 }
                 else if (InstrumentCmdParser.GetReportFormat(response.ResponseString) == Reports.AlphaScreenLEDCurrent)
                 {
@@ -800,11 +800,11 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                 }
                 else if (InstrumentCmdParser.GetReportFormat(response.ResponseString) == Reports.LastEightADConversions)
                 {
-                    string filter;
+                    string channel;
                     uint gain;
                     long value;
-                    InstrumentCmdParser.ParseReportLastEightADConversions(response.ResponseString, out filter, out gain, out value);
-                    ((ReportDataBuilder)(AlphaInstrument.ReportGenerator)).AddLastEightADConversion(filter, gain, value);
+                    InstrumentCmdParser.ParseReportLastEightADConversions(response.ResponseString, out channel, out gain, out value);
+                    ((ReportDataBuilder)(AlphaInstrument.ReportGenerator)).AddLastEightADConversion(channel, gain, value);
                 }
 
                 else if (InstrumentCmdParser.GetReportFormat(response.ResponseString) == Reports.GasControlParameters)
