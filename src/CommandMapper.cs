@@ -94,35 +94,35 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             // The clock value is taken when the queue is built, not when the command is sent, so a
             // long wait before sending leaves the instrument clock behind by that long.
             InstrumentCmdParser.ParseCmdSetDateTime(DateTime.Now, out commandTypeTime, out cmdStringTime);
-            var command2 = new InstrumentCommand(new CommandInformation { CommandType = commandTypeTime },
+            var timeCommand = new InstrumentCommand(new CommandInformation { CommandType = commandTypeTime },
                 () => { Instrument.SendCommand(cmdStringTime); }, CommandTimeOut);
-            commands.Enqueue(command2);
+            commands.Enqueue(timeCommand);
 
             // retrieve available measurement methods since this is a new product...
             AlphaInstrument.ClearMeasurementMethods();
             CommandType commandTypeMeasurementMethods;
             InstrumentCmdParser.ParseCmdGetAvailableMeasurementMethods(out commandTypeMeasurementMethods, out cmdStringMeasurementMethods);
-            var command3 = new InstrumentCommand(new CommandInformation { CommandType = commandTypeMeasurementMethods },
+            var measurementMethodsCommand = new InstrumentCommand(new CommandInformation { CommandType = commandTypeMeasurementMethods },
                 () => { Instrument.SendCommand(cmdStringMeasurementMethods); }, CommandTimeOut);
-            commands.Enqueue(command3);
+            commands.Enqueue(measurementMethodsCommand);
 
 
             // retrieve detected configuration
             AlphaInstrument.DetectedHardware = null;
             CommandType commandTypeDetectedConfiguration;
             InstrumentCmdParser.ParseCmdGetDetectedConfiguration(out commandTypeDetectedConfiguration, out cmdStringDetectedConfiguration);
-            var command_det = new InstrumentCommand(new CommandInformation { CommandType = commandTypeDetectedConfiguration },
+            var detectedConfigurationCommand = new InstrumentCommand(new CommandInformation { CommandType = commandTypeDetectedConfiguration },
                 () => { Instrument.SendCommand(cmdStringDetectedConfiguration); }, CommandTimeOut);
-            commands.Enqueue(command_det);
+            commands.Enqueue(detectedConfigurationCommand);
 
 
             // retrieve dispenser layout so the commands will have volume default
             AlphaInstrument.ClearDispensers();
             CommandType commandTypeDispensers;
             InstrumentCmdParser.ParseCmdGetDispenserReports(out commandTypeDispensers, out cmdStringDispensers);
-            var command5 = new InstrumentCommand(new CommandInformation { CommandType = commandTypeDispensers },
+            var dispensersCommand = new InstrumentCommand(new CommandInformation { CommandType = commandTypeDispensers },
                 () => { Instrument.SendCommand(cmdStringDispensers); }, CommandTimeOut);
-            commands.Enqueue(command5);
+            commands.Enqueue(dispensersCommand);
 
             // retrieve Startup Checks Information Status report (first time)
             AlphaInstrument.ClearStartupChecks();
@@ -139,17 +139,17 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             AlphaInstrument.ReportGenerator.ClearResultScalingFactors(); //reset the values before getting the new scale factor
             CommandType commandTypeResultScalingFactors;
             InstrumentCmdParser.ParseCmdGetResultScalingFactors(out commandTypeResultScalingFactors, out cmdStringResultScalingFactors);
-            var command6 = new InstrumentCommand(new CommandInformation { CommandType = commandTypeResultScalingFactors },
+            var resultScalingFactorsCommand = new InstrumentCommand(new CommandInformation { CommandType = commandTypeResultScalingFactors },
                 () => { Instrument.SendCommand(cmdStringResultScalingFactors); }, CommandTimeOut);
-            commands.Enqueue(command6);
+            commands.Enqueue(resultScalingFactorsCommand);
 
             AlphaInstrument.LumiSensOffsetCalibrationDate = null;
             AlphaInstrument.ReportGenerator.ClearMechAndElectParamsPlateMotors();
             CommandType commandTypeMechAndElectParams;
             InstrumentCmdParser.ParseCmdGetMechAndElectParamsPlateMotors(out commandTypeMechAndElectParams, out cmdStringMechAndElectParams);
-            var command7 = new InstrumentCommand(new CommandInformation { CommandType = commandTypeMechAndElectParams },
+            var mechAndElectParamsCommand = new InstrumentCommand(new CommandInformation { CommandType = commandTypeMechAndElectParams },
                 () => { Instrument.SendCommand(cmdStringMechAndElectParams); }, CommandTimeOut);
-            commands.Enqueue(command7);
+            commands.Enqueue(mechAndElectParamsCommand);
 
 
             CommandType commandTypeSetTemperature;
@@ -203,16 +203,16 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             Queue<IInstrumentCommand> commands = new Queue<IInstrumentCommand>();
             CommandType commandStatusReport;
             CommandType commandTypeStopTemp;
-            CommandType tempCommand;
+            CommandType commandTypePlateMovement;
             string cmdStringPlateMovement = null;
             string cmdStringStatusReport = null;
             string cmdStringTem = null;
 
             // These are the same no-shaking plate parameters as in the handshake, so the plate is
             // not moved automatically while the connection closes.
-            InstrumentCmdParser.SetPlateMoveParameters((uint)ShakeTypes.SHAKE_TYPE_NO_SHAKING, 100, 0, out tempCommand, out cmdStringPlateMovement);
+            InstrumentCmdParser.SetPlateMoveParameters((uint)ShakeTypes.SHAKE_TYPE_NO_SHAKING, 100, 0, out commandTypePlateMovement, out cmdStringPlateMovement);
 
-            var platemovementcmd = new InstrumentCommand(new CommandInformation { CommandType = tempCommand },
+            var platemovementcmd = new InstrumentCommand(new CommandInformation { CommandType = commandTypePlateMovement },
             () => { Instrument.SendCommand(cmdStringPlateMovement); }, CommandTimeOut);
             commands.Enqueue(platemovementcmd);
 
@@ -348,8 +348,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                 case InstrumentAsyncProcedures.LATModuleCalibration:
                     return CalibrateLATModule(((LATModuleCalibrationProcedure)procedure).LATLuminoSerialNumber, ((LATModuleCalibrationProcedure)procedure).LATTRFSerialNumber, ((LATModuleCalibrationProcedure)procedure).LATAlphaSerialNumber);
                 case InstrumentAsyncProcedures.ReadReports:
-                    var reportGetproc = (GetReportsProcedure)procedure;
-                    return GetReports(reportGetproc.Reports);
+                    return GetReports(((GetReportsProcedure)procedure).Reports);
             }
             return base.ExecuteInstrumentProcedure(procedure);
 
@@ -757,12 +756,12 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                 }
                 else if (InstrumentCmdParser.GetReportFormat(response.ResponseString) == Reports.BandwidthSelection)
                 {
-                    List<int> tempBandwidth;
-                    InstrumentCmdParser.ParseReportBandwidthSelection(response.ResponseString, out tempBandwidth);
+                    List<int> bandwidths;
+                    InstrumentCmdParser.ParseReportBandwidthSelection(response.ResponseString, out bandwidths);
                     // The list index is used as the enum value, so the reply order must match the
                     // order of MeasurementParamsBandwidthSelection.
-                    for (int i = 0; i < tempBandwidth.Count(); i++)
-                        VarioInstrument.ReportGenerator.AddMeasurementParamsBandwidthSelection((InstrumentCmdParser.MeasurementParamsBandwidthSelection)i, tempBandwidth[i]);
+                    for (int i = 0; i < bandwidths.Count(); i++)
+                        VarioInstrument.ReportGenerator.AddMeasurementParamsBandwidthSelection((InstrumentCmdParser.MeasurementParamsBandwidthSelection)i, bandwidths[i]);
                 }
                 else if (InstrumentCmdParser.GetReportFormat(response.ResponseString) == Reports.MeasurementParamsADConverterSDmV)
                 {
@@ -773,9 +772,9 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                 }
                 else if (InstrumentCmdParser.GetReportFormat(response.ResponseString) == Reports.LastSuccessCalibrationPhase)
                 {
-                    uint temp;
-                    InstrumentCmdParser.ParseReportLastSuccessCalibrationPhase(response.ResponseString, out temp);
-                    ((ReportDataBuilder)(AlphaInstrument.ReportGenerator)).LastSuccessFactoryCalibrationPhase = temp;
+                    uint lastSuccessPhase;
+                    InstrumentCmdParser.ParseReportLastSuccessCalibrationPhase(response.ResponseString, out lastSuccessPhase);
+                    ((ReportDataBuilder)(AlphaInstrument.ReportGenerator)).LastSuccessFactoryCalibrationPhase = lastSuccessPhase;
 
                 }
                 else if (InstrumentCmdParser.GetReportFormat(response.ResponseString) == Reports.SubModuleInformation)
@@ -898,13 +897,13 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             var commands = new Queue<IInstrumentCommand>();
             if (AlphaInstrument.IsLuminoBaseModuleInstalled)
             {
-                CommandType filterCommand;
+                CommandType commandTypeFilters;
                 string filterCmdString = null;
                 AlphaInstrument.ClearFilters();
-                InstrumentCmdParser.ParseCmdGetLuminometricFilters(out filterCommand, out filterCmdString);
-                var filterCommandI = new InstrumentCommand(new CommandInformation { CommandType = filterCommand },
+                InstrumentCmdParser.ParseCmdGetLuminometricFilters(out commandTypeFilters, out filterCmdString);
+                var filterCommand = new InstrumentCommand(new CommandInformation { CommandType = commandTypeFilters },
                     () => { Instrument.SendCommand(filterCmdString); }, CommandTimeOut);
-                commands.Enqueue(filterCommandI);
+                commands.Enqueue(filterCommand);
 
 
                 CommandType ctLATLuminoSerial;
