@@ -64,7 +64,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
 	            commands.Add(cmd);
 
 	            // empiric set standard, because normal mode has big photon values
-                InstrumentCmdParser.ParseCmdPSetPmtVoltage(dynamicRange, out commandType, out commandString);
+                InstrumentCmdParser.ParseCmdSetPmtVoltage(dynamicRange, out commandType, out commandString);
 
 	            cmd = new CommandInformation { CommandType = commandType, CommandString = commandString };
                 commands.Add(cmd);

@@ -677,7 +677,7 @@ namespace Brimerel.MIP.Reader.VarioskanFlash.Instrument
         /// <summary>
         /// Format the "Set PMT voltage" command: the instrument sets the voltage it holds for the dynamic range.
         /// </summary>
-        public static void ParseCmdPSetPmtVoltage(Reader.Domain.LuminometricDynamicRangeType dynamicRange, out CommandType commandType, out String commandString)
+        public static void ParseCmdSetPmtVoltage(Reader.Domain.LuminometricDynamicRangeType dynamicRange, out CommandType commandType, out String commandString)
         {
             FormatCommand(CommandType.PMTVoltage, out commandType, out commandString, (Int32)dynamicRange);
         }
