@@ -801,17 +801,17 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         /// Parse the a/d converter measurement parameters report.
         /// </summary>
         /// <param name="response">String to parse.</param>
-        /// <param name="method">A/D converter measurement method.</param>
+        /// <param name="channel">A/D converter measurement channel.</param>
         /// <param name="noise">Noise of the measurement (V).</param>
         /// <param name="offset">Offset of the measurement (V).</param>
-        public static void ParseReportMeasurementParamsADConverterSDmVSteps(string response, out MeasurementParamsADConverterSDmV method, out float noise, out float offset)
+        public static void ParseReportMeasurementParamsADConverterSDmVSteps(string response, out MeasurementParamsADConverterSDmV channel, out float noise, out float offset)
         {
             var trimmedResponse = response.Trim().Split(' ');
 
             // The instrument numbers these channels from 1, but the enum starts at 0, so a reply
             // value of 1 maps to LATReferenceDetector. A reply value of 0 becomes -1, which is not
             // a defined member, and the cast does not throw.
-            method = (MeasurementParamsADConverterSDmV)(Convert.ToInt16(trimmedResponse[2]) - 1); // -1 to align with the zero-based enum values
+            channel = (MeasurementParamsADConverterSDmV)(Convert.ToInt16(trimmedResponse[2]) - 1); // -1 to align with the zero-based enum values
             noise = StringToFloat(trimmedResponse[3]);
             offset = StringToFloat(trimmedResponse[4]);
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Brimerel.MIP.Platform.Domain;
-using Brimerel.MIP.Platform.Instrument;
 using Brimerel.MIP.Reader.Alpha.Instrument.Resources;
 using Brimerel.MIP.Reader.Domain;
 using Brimerel.MIP.Reader.VarioskanFlash.Instrument.Resources;
@@ -125,9 +124,9 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
         /// Stores a value per key; calling again with the same key replaces the earlier value
         /// instead of adding a second entry.
         /// </summary>
-        public void AddSubModuleInfo(uint method, List<string> value)
+        public void AddSubModuleInfo(uint moduleId, List<string> value)
         {
-            _subModuleInfo[method] = value;
+            _subModuleInfo[moduleId] = value;
         }
 
         public void ClearSubModuleInfo()
@@ -145,9 +144,9 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             _measurementParamsADConverter.Clear();
         }
 
-        public void AddMeasurementParamsADConverterSDmV(InstrumentCmdParser.MeasurementParamsADConverterSDmV method, float noise, float offset)
+        public void AddMeasurementParamsADConverterSDmV(InstrumentCmdParser.MeasurementParamsADConverterSDmV channel, float noise, float offset)
         {
-            _measurementParamsADConverterSDmV[method] = new Tuple<float, float>(noise, offset);
+            _measurementParamsADConverterSDmV[channel] = new Tuple<float, float>(noise, offset);
         }
 
         public void ClearMeasurementParamsADConverterSDmV()
@@ -155,9 +154,9 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             _measurementParamsADConverterSDmV.Clear();
         }
 
-        public void AddGasControlParameter(InstrumentCmdParser.GasControlModuleTypes method, List<int> value)
+        public void AddGasControlParameter(InstrumentCmdParser.GasControlModuleTypes type, List<int> value)
         {
-            _gasControlParameters[method] = value;
+            _gasControlParameters[type] = value;
         }
 
         public void ClearGasControlParameters()
@@ -231,19 +230,17 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                 case ReportType.Preface:
                     var prefaceSection = new ReportSection();
                     var devInfoData = new Dictionary<string, string>();
-                    // The Instrument property is cast to BaseInstrument to read identity fields
-                    // that the base type exposes.
-                    devInfoData.Add(Vario_Instrument.REP_PrefaceInstrumentName, ((BaseInstrument)Instrument).Name);
-                    devInfoData.Add(Vario_Instrument.REP_PrefaceSerialNumber, ((BaseInstrument)Instrument).SerialNumber);
+                    devInfoData.Add(Vario_Instrument.REP_PrefaceInstrumentName, AlphaInstrument.Name);
+                    devInfoData.Add(Vario_Instrument.REP_PrefaceSerialNumber, AlphaInstrument.SerialNumber);
                     stringBuilder.Clear();
-                    stringBuilder.Append(((BaseInstrument)Instrument).MajorVersion);
+                    stringBuilder.Append(AlphaInstrument.MajorVersion);
                     stringBuilder.Append(@".");
                     // "D2" pads the minor version to two digits, so 3, 5, 12 renders as "3.05.12".
-                    stringBuilder.Append(((BaseInstrument)Instrument).MinorVersion.ToString("D2"));
+                    stringBuilder.Append(AlphaInstrument.MinorVersion.ToString("D2"));
                     stringBuilder.Append(@".");
-                    stringBuilder.Append(((BaseInstrument)Instrument).Build);
+                    stringBuilder.Append(AlphaInstrument.Build);
                     devInfoData.Add(Vario_Instrument.REP_PrefaceSWVersion, stringBuilder.ToString());
-                    devInfoData.Add(Vario_Instrument.REP_PrefacePlateTrayCode, ((BaseInstrument)Instrument).PlateTrayCode.ToString());
+                    devInfoData.Add(Vario_Instrument.REP_PrefacePlateTrayCode, AlphaInstrument.PlateTrayCode.ToString());
                     prefaceSection.Data = devInfoData;
                     prefaceSection.Header = Vario_Instrument.REP_SectionPrefaceHeader;
                     data.Sections.Add(prefaceSection);
@@ -456,7 +453,7 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
 
                     // The dispenser list is fetched once and reused, so First() and the loop see
                     // the same items.
-                    var dispenserParameters = ((BaseInstrument)Instrument).GetDispenserParameters();
+                    var dispenserParameters = AlphaInstrument.GetDispenserParameters();
                     if (dispenserParameters.Count() > 0)
                     {
                         var defaultDispenserParameter = dispenserParameters.First();
@@ -760,21 +757,21 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                         // Each table type maps to a fixed graph title. A key matching none of
                         // these cases is silently dropped. A repeated title would throw in
                         // GraphDatas.Add.
-                        switch (Convert.ToInt16(pmtTable.Key))
+                        switch (pmtTable.Key)
                         {
-                            case (int)InstrumentCmdParser.ExpandedDynamicRangePMTVoltages.HighGainLinearity:
+                            case InstrumentCmdParser.ExpandedDynamicRangePMTVoltages.HighGainLinearity:
                                 graphicsSection.GraphDatas.Add(VarioskanLux_Instrument.REP_PMTHighGainLinearityTitle, graphData);
                                 break;
 
-                            case (int)InstrumentCmdParser.ExpandedDynamicRangePMTVoltages.MediumHighGainLinearity:
+                            case InstrumentCmdParser.ExpandedDynamicRangePMTVoltages.MediumHighGainLinearity:
                                 graphicsSection.GraphDatas.Add(VarioskanLux_Instrument.REP_PMTMediumHighGainLinearityTitle, graphData);
                                 break;
 
-                            case (int)InstrumentCmdParser.ExpandedDynamicRangePMTVoltages.MediumLowGainLinearity:
+                            case InstrumentCmdParser.ExpandedDynamicRangePMTVoltages.MediumLowGainLinearity:
                                 graphicsSection.GraphDatas.Add(VarioskanLux_Instrument.REP_PMTMediumLowGainLinearityTitle, graphData);
                                 break;
 
-                            case (int)InstrumentCmdParser.ExpandedDynamicRangePMTVoltages.LowGainLinearity:
+                            case InstrumentCmdParser.ExpandedDynamicRangePMTVoltages.LowGainLinearity:
                                 graphicsSection.GraphDatas.Add(VarioskanLux_Instrument.REP_PMTLowGainLinearityTitle, graphData);
                                 break;
                         }
