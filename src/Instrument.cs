@@ -221,14 +221,14 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
                 Build = Convert.ToInt16(Build) };
 
             // Plate loader cassette
-            var trayType = new InstrumentModule { Id = Guid.NewGuid(), InstrumentModuleType = InstrumentModuleType.PlateLoader };
+            var plateLoaderModule = new InstrumentModule { Id = Guid.NewGuid(), InstrumentModuleType = InstrumentModuleType.PlateLoader };
             // A tray code of 0 means no adapter, so the loader module is added without a
             // PlateAdapter.
             if (PlateTrayCode != 0)
             {
-                trayType.PlateAdapter = new PlateAdapter { Number = (int)PlateTrayCode };
+                plateLoaderModule.PlateAdapter = new PlateAdapter { Number = (int)PlateTrayCode };
             }
-            instrument.InstrumentModules.Add(trayType);
+            instrument.InstrumentModules.Add(plateLoaderModule);
 
             // Dispenser module
             instrument.InstrumentModules.Add(new InstrumentModule
