@@ -129,9 +129,9 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             AlphaInstrument.ReportGenerator.ClearStartupChecks();
             CommandType commandTypeStartupChecks;
             InstrumentCmdParser.ParseCmdGetStartupStatus(out commandTypeStartupChecks, out cmdStringStartupChecks);
-            var commandgetStartupCheck = new InstrumentCommand(new CommandInformation { CommandType = commandTypeStartupChecks },
+            var startupChecksCommand = new InstrumentCommand(new CommandInformation { CommandType = commandTypeStartupChecks },
                 () => { Instrument.SendCommand(cmdStringStartupChecks); }, CommandTimeOut);
-            commands.Enqueue(commandgetStartupCheck);
+            commands.Enqueue(startupChecksCommand);
 
 
             //retrieve  the result scale factor during the handshake.
@@ -165,10 +165,10 @@ namespace Brimerel.MIP.Reader.Alpha.Instrument
             }
 
             // set plate movement params to 0, because there is no auto plate out and no auto plate inwards ! in handshake time.
-            CommandType commandPlatemov;
-            InstrumentCmdParser.SetPlateMoveParameters((uint)ShakeTypes.SHAKE_TYPE_NO_SHAKING, 100, 0, out commandPlatemov, out cmdStringPlateMovement);
+            CommandType commandTypePlateMovement;
+            InstrumentCmdParser.SetPlateMoveParameters((uint)ShakeTypes.SHAKE_TYPE_NO_SHAKING, 100, 0, out commandTypePlateMovement, out cmdStringPlateMovement);
 
-            var platemovementcmd = new InstrumentCommand(new CommandInformation { CommandType = commandPlatemov },
+            var platemovementcmd = new InstrumentCommand(new CommandInformation { CommandType = commandTypePlateMovement },
             () => { Instrument.SendCommand(cmdStringPlateMovement); }, CommandTimeOut);
             commands.Enqueue(platemovementcmd);
 
